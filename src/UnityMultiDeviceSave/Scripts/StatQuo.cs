@@ -4,25 +4,6 @@ using UnityEngine;
 
 using System.IO;
 
-[Serializable]
-public class SaveGame {
-    public int StoryPoint;
-    public string Ship;
-    public string Location;
-    public int Batteries;
-    public bool Travelling;
-    public bool OnPlanet;
-    public List<Character> CharacterList;
-    public List<Item> Inventory;
-    public List<DroidCarringData> DroidItemCarrying;
-    public int RoomBasePrice;
-    public float RoomIncreasePrice;
-    public int RoomCurPrice;
-    public RoomVariables[] RoomList;
-    public Mission CurMission;
-    public CraneStatData CraneStory;
-}
-
 public class StatQuo : MonoBehaviour
 {
     private string defaultsetting_filename = "defaultSettings";

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ItemVariables : MonoBehaviour
+{
+    public Item item;
+}

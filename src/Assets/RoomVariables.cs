@@ -1,0 +1,5 @@
+[System.Serializable]
+public class RoomVariables
+{
+    public string RoomCode;
+}
