@@ -20,7 +20,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object o) => o is Object u ? this == u : o == null && IsNull(this);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
+        public override string ToString() => IsNull(this) ? "null" : name;
 
         public static T Instantiate<T>(T original) where T : Object => (T)Scene.Copy(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
