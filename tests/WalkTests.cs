@@ -7,25 +7,12 @@ public class WalkTests
     static GameObject Player => Object.FindObjectOfType<CharacterWalk>().gameObject;
     static int AnimNmbr(GameObject g) => g.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr");
 
-    public static void Room(int storyPoint = 5)
-    {
-        World.Reset();
-        OpeningRoom.Register();
-        PlayerPrefs.SetString("MySettings", JsonUtility.ToJson(new SaveGame { StoryPoint = storyPoint, Ship = "St010_Whal",
-            Location = "Bg010_Spce_01", CharacterList = { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) },
-            RoomList = new RoomVariables[0], CraneStory = new CraneStatData(false, false, false) }));
-        Host.LoadScene(OpeningRoom.Scene);
-        Host.Run(1);
-    }
-
-    public static void TapAt(Vector3 world) => Host.Tap(OpeningRoom.ScreenPoint(world));
-
     [Fact]
     public void J6_ATapOnTheFloorWalksThePlayerThereAndATapOnTheNpcSelectsIt()
     {
-        Room();
+        World.Room();
         Vector3 start = Player.transform.position;
-        TapAt(new Vector3(0, 0, start.z - 3));
+        World.TapAt(new Vector3(0, 0, start.z - 3));
         Host.Run(0.2f);
         Assert.Equal(10, AnimNmbr(Player));
         Assert.Equal("Right", Player.GetComponent<CharacterWalk>().CharacterLookSide);
@@ -34,7 +21,7 @@ public class WalkTests
         Assert.Equal(0, AnimNmbr(Player));
 
         GameObject npc = GameObject.Find("SE010_RmFr_Mel");
-        TapAt(npc.transform.position + new Vector3(0, 1, 0));
+        World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
         Host.Run(10);
         Assert.Equal(npc, Object.FindObjectOfType<Story>().SelectedObject);
         Assert.True(Vector3.Distance(npc.transform.position, Player.transform.position) < 1.5f);
@@ -43,7 +30,7 @@ public class WalkTests
     [Fact]
     public void ADoubleTapRunsAndADragGivesNoDestination()
     {
-        Room();
+        World.Room();
         Vector2 point = OpeningRoom.ScreenPoint(new Vector3(0, 0, -4));
         Host.Press(point);
         Host.Step();
@@ -64,13 +51,13 @@ public class WalkTests
     [Fact]
     public void AnItemTargetWalksToItsTargetAndLooksToItsSide()
     {
-        Room();
+        World.Room();
         OpeningRoom.Event("SE020_RmFr_Sign_0", 1);
         GameObject sign = OpeningRoom.Tappable("SE020_RmFr_Sign", 0, -8, "Item_Target");
         ItemTargetTag_AddTarget target = sign.AddComponent<ItemTargetTag_AddTarget>();
         target.Target = OpeningRoom.Obj("SignTarget", null, 0, 0, -3);
         target.LookAtSide = ItemTargetTag_AddTarget.Side.Left;
-        TapAt(sign.transform.position + new Vector3(0, 1, 0));
+        World.TapAt(sign.transform.position + new Vector3(0, 1, 0));
         Host.Run(4);
         Assert.Equal(-3, Player.transform.position.z, 1);
         Assert.Equal("Left", Player.GetComponent<CharacterWalk>().CharacterLookSide);
@@ -80,7 +67,7 @@ public class WalkTests
     [Fact]
     public void J18_ThePlayerEntersAtStartTargetAndWalksToEndTargetWithGesturesStopped()
     {
-        Room(storyPoint: 10);
+        World.Room(storyPoint: 10);
         Assert.Equal(8, Player.transform.position.z, 2);
         Host.Run(4);
         Assert.True(Object.FindObjectOfType<Gesture_system>().AutoPath);
@@ -91,7 +78,7 @@ public class WalkTests
         Assert.False(Object.FindObjectOfType<Gesture_system>().StopGesture);
         Assert.False(Object.FindObjectOfType<Gesture_system>().AutoPath);
 
-        Room(storyPoint: 0);
+        World.Room(storyPoint: 0);
         Assert.Equal(GameObject.Find("StartWhenPreviousSceneIsNull").transform.position, Player.transform.position);
     }
 }

@@ -30,4 +30,18 @@ static class World
         if (parent != null) g.transform.SetParent(parent.transform, false);
         return g.AddComponent<T>();
     }
+
+    /// The example's opening room, loaded at that story point.
+    public static void Room(int storyPoint = 5)
+    {
+        World.Reset();
+        OpeningRoom.Register();
+        PlayerPrefs.SetString("MySettings", JsonUtility.ToJson(new SaveGame { StoryPoint = storyPoint, Batteries = 100, Ship = "St010_Whal",
+            Location = "Bg010_Spce_01", CharacterList = { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) },
+            RoomList = new RoomVariables[0], CraneStory = new CraneStatData(false, false, false) }));
+        Host.LoadScene(OpeningRoom.Scene);
+        Host.Run(1);
+    }
+
+    public static void TapAt(Vector3 world) => Host.Tap(OpeningRoom.ScreenPoint(world));
 }
