@@ -105,23 +105,6 @@ public static class OpeningRoom
 
     public static void Build()
     {
-        GameObject statQuoObject = Obj("StatQuo");
-        StatQuo statQuo = statQuoObject.AddComponent<StatQuo>();
-        statQuo.Ship = "St010_Whal";
-        statQuo.Location = "Bg010_Spce_01";
-        statQuo.Batteries = 100;
-        statQuo.CharacterList = new List<Character> { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) };
-        statQuo.RoomList = new[] { new RoomVariables { RoomCode = "Rm010_Cock" }, new RoomVariables { RoomCode = "Rm050_Carg" },
-                                   new RoomVariables { RoomCode = "Rm900_Lckd" }, new RoomVariables { RoomCode = "Rm900_Lckd" } };
-        statQuo.CraneStory = new CraneStatData(false, false, false);
-
-        GameObject sceneChanger = Obj("SceneChanger");
-        sceneChanger.AddComponent<SceneChanger>().MinimumSecs = 1;
-        FadeToBlackAndFadeOut fade = sceneChanger.AddComponent<FadeToBlackAndFadeOut>();
-        fade.masterMixer = new AudioMixer();
-        fade.LoadingScreenAnim = Obj("LoadingScreen", sceneChanger);
-        fade.LoadingScreenAnim.AddComponent<Animator>();
-
         GameObject floor = Obj("Floor", null, 0, -0.5f, 0);
         floor.layer = 9;
         floor.AddComponent<BoxCollider>().size = new Vector3(10, 1, 40);
@@ -148,15 +131,43 @@ public static class OpeningRoom
         DroidStory droidStory = droid.AddComponent<DroidStory>();
         droidStory.StartPointInRoom = Obj("SE000_RmFr_Intro", null, 0, 0, -1, "Item_Msg");
 
+        Story story = BuildStory();
+        GameObject cameraRoot = GameObject.Find("CameraRoot");
+        FollowCharacterCamera follow = cameraRoot.AddComponent<FollowCharacterCamera>();
+        follow.RootCamera = cameraRoot;
+        follow.CameraMainLocal = story.MainSetCamera.gameObject;
+        follow.MoveWithOffsetLR = true;
+
+        Tappable("SE010_RmFr_Mel", 0, 6, "NPC");
+        Tappable("It020_RmFr_Lamp", 0, -6, "Item", 0.5f);
+        Tappable("Door_StrtStart", 0, 12, "Item");
+    }
+
+    /// StatQuo, the scene changer, the main camera with Gesture_system and Story with what it is connected to.
+    public static Story BuildStory()
+    {
+        GameObject statQuoObject = Obj("StatQuo");
+        StatQuo statQuo = statQuoObject.AddComponent<StatQuo>();
+        statQuo.Ship = "St010_Whal";
+        statQuo.Location = "Bg010_Spce_01";
+        statQuo.Batteries = 100;
+        statQuo.CharacterList = new List<Character> { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) };
+        statQuo.RoomList = new[] { new RoomVariables { RoomCode = "Rm010_Cock" }, new RoomVariables { RoomCode = "Rm050_Carg" },
+                                   new RoomVariables { RoomCode = "Rm900_Lckd" }, new RoomVariables { RoomCode = "Rm900_Lckd" } };
+        statQuo.CraneStory = new CraneStatData(false, false, false);
+
+        GameObject sceneChanger = Obj("SceneChanger");
+        sceneChanger.AddComponent<SceneChanger>().MinimumSecs = 1;
+        FadeToBlackAndFadeOut fade = sceneChanger.AddComponent<FadeToBlackAndFadeOut>();
+        fade.masterMixer = new AudioMixer();
+        fade.LoadingScreenAnim = Obj("LoadingScreen", sceneChanger);
+        fade.LoadingScreenAnim.AddComponent<Animator>();
+
         GameObject cameraRoot = Obj("CameraRoot");
         GameObject mainCamera = Obj("MainSet_camera", cameraRoot, 12, 10, 0, "MainCamera");
         mainCamera.transform.localEulerAngles = new Vector3(30, -90, 0);
         Camera camera = mainCamera.AddComponent<Camera>();
         mainCamera.AddComponent<Gesture_system>();
-        FollowCharacterCamera follow = cameraRoot.AddComponent<FollowCharacterCamera>();
-        follow.RootCamera = cameraRoot;
-        follow.CameraMainLocal = mainCamera;
-        follow.MoveWithOffsetLR = true;
 
         GameObject canvas = Obj("Canvas");
         GameObject content = new GameObject("Content", typeof(RectTransform));
@@ -177,10 +188,7 @@ public static class OpeningRoom
         Obj("DroidTrackerBar", story.DroidTracker);
         Obj("DroidTrackerLoot", story.DroidTracker);
         story.SequenceMain = Obj("SequenceMain", canvas);
-
-        Tappable("SE010_RmFr_Mel", 0, 6, "NPC");
-        Tappable("It020_RmFr_Lamp", 0, -6, "Item", 0.5f);
-        Tappable("Door_StrtStart", 0, 12, "Item");
+        return story;
     }
 
     static GameObject AnswerButtons(string name, GameObject parent, params (string name, UnityEngine.Events.UnityAction answer)[] answers)
