@@ -173,7 +173,9 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return default;
             using JsonDocument doc = JsonDocument.Parse(json);
-            return (T)Serializer.Read(doc.RootElement, typeof(T), null);
+            object result = Serializer.Read(doc.RootElement, typeof(T), null);
+            Serializer.FillDefaults(result);
+            return (T)result;
         }
     }
 }
