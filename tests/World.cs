@@ -32,14 +32,17 @@ static class World
     }
 
     /// The example's opening room, loaded at that story point.
-    public static void Room(int storyPoint = 5)
+    public static void Room(int storyPoint = 5, System.Action<SaveGame> set = null, string scene = OpeningRoom.Scene, System.Action register = null)
     {
         World.Reset();
         OpeningRoom.Register();
-        PlayerPrefs.SetString("MySettings", JsonUtility.ToJson(new SaveGame { StoryPoint = storyPoint, Batteries = 100, Ship = "St010_Whal",
+        register?.Invoke();
+        var save = new SaveGame { StoryPoint = storyPoint, Batteries = 100, Ship = "St010_Whal",
             Location = "Bg010_Spce_01", CharacterList = { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) },
-            RoomList = new RoomVariables[0], CraneStory = new CraneStatData(false, false, false) }));
-        Host.LoadScene(OpeningRoom.Scene);
+            RoomList = new RoomVariables[0], CraneStory = new CraneStatData(false, false, false) };
+        set?.Invoke(save);
+        PlayerPrefs.SetString("MySettings", JsonUtility.ToJson(save));
+        Host.LoadScene(scene);
         Host.Run(1);
     }
 
