@@ -1,0 +1,108 @@
+using UnityEngine;
+using Xunit;
+using static OpeningRoom;
+
+/// J10 NPC wandering, J11 NPC looks at the player, J12 scripted NPC walk, J13 Gabe talking, on the opening room.
+public class NpcTests
+{
+    static int AnimNmbr(GameObject g) => g.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr");
+    static void TapAnywhere() { Host.Tap(new Vector2(960, 540)); Host.Run(0.3f); }
+
+    static GameObject Npc(string name, float z)
+    {
+        GameObject npc = Tappable(name, 0, z, "NPC");
+        npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        return npc;
+    }
+
+    [Fact]
+    public void J10_AnNpcIdlesThenWalksToAnotherWaypointAndStopsToFaceThePlayerWhenTapped()
+    {
+        World.Room(register: () => Event("SE040_RmFr_Bob_0", 1));
+        GameObject npc = Npc("SE040_RmFr_Bob", -10);
+        NPCRandomWalk walk = npc.AddComponent<NPCRandomWalk>();
+        walk.WayPoints = Obj("BobWayPoints");
+        Obj("A", walk.WayPoints, 0, 0, -14);
+        Obj("B", walk.WayPoints, 0, 0, -8);
+        Host.Run(9);
+        Assert.Equal(0, AnimNmbr(npc));
+        Host.Run(7);
+        Assert.Equal(10, AnimNmbr(npc));
+        Host.Run(6);
+        Assert.Equal(0, AnimNmbr(npc));
+        float first = npc.transform.position.z;
+        Assert.True(first == -14 || first == -8);
+        Host.Run(16);
+        Assert.Equal(first == -14 ? -8 : -14, npc.transform.position.z, 1);
+
+        npc.transform.localScale = new Vector3(1, 1, 1);
+        World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
+        Host.Step();
+        Assert.True(npc.GetComponent<UnityEngine.AI.NavMeshAgent>().isStopped);
+        Assert.Equal(-1, npc.transform.localScale.z);
+    }
+
+    [Fact]
+    public void J11_DuringAnEventNearThePlayerTheNpcTurnsToThePlayerAndBackAfterwards()
+    {
+        World.Room();
+        GameObject npc = GameObject.Find("SE010_RmFr_Mel");
+        NPCLookAt lookAt = npc.AddComponent<NPCLookAt>();
+        lookAt.StartSide = NPCLookAt.Type.Left;
+        lookAt.SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
+        World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
+        Host.Run(3);
+        Assert.Equal(1, npc.transform.localScale.z);
+        Host.Run(7);
+        Assert.True(Object.FindObjectOfType<Story>().EventIsActive);
+        Assert.Equal(-1, npc.transform.localScale.z);
+        TapAnywhere();
+        Answer("NO");
+        TapAnywhere();
+        Assert.Equal(1, npc.transform.localScale.z);
+    }
+
+    [Fact]
+    public void J12_AtItsStoryPointTheNpcWalksItsWaypointsInOrderThenIdlesAndShrinksInTheYard()
+    {
+        World.Room();
+        GameObject npc = Npc("SE060_RmFr_Pla", -10);
+        npc.AddComponent<NPCLookAt>().SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
+        PlaStory story = npc.AddComponent<PlaStory>();
+        GameObject wayPoints = Obj("PlaWayPoints");
+        Obj("W0", wayPoints, 0, 0, -12);
+        Obj("W1", wayPoints, 1, 0, -15);
+        story.storyScripts.Add(new StoryScript { StoryPoint = 6, WayPoints = wayPoints });
+        Host.Run(1);
+        Assert.False(story.isCharacterOnStory());
+
+        Object.FindObjectOfType<StatQuo>().StoryPoint = 6;
+        Host.Run(1);
+        Assert.True(story.isCharacterOnStory());
+        Assert.Equal(10, AnimNmbr(npc));
+        Host.Run(1);
+        Assert.InRange(npc.transform.position.z, -12.2f, -11.8f);
+        Assert.Equal(0, npc.transform.position.x, 1);
+        Host.Run(3.5f);
+        Assert.Equal(new Vector3(1, 0, -15), npc.transform.position);
+        Assert.Equal(0, AnimNmbr(npc));
+        Assert.False(story.isCharacterOnStory());
+        Host.Run(7.5f);
+        Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), npc.transform.localScale);
+        Assert.Equal(0.8f, npc.GetComponent<NPCLookAt>().Get_Scale_For_Direction, 3);
+    }
+
+    [Fact]
+    public void J13_GabeTalksUntilHeIsSelected()
+    {
+        World.Room(register: () => Event("SE020_SrSt_GabeTalk_0", 1));
+        GameObject gabe = Tappable("SE020_SrSt_GabeTalk", 0, -4, "NPC");
+        gabe.AddComponent<GabeStory>();
+        Host.Run(0.2f);
+        Assert.Equal(50, AnimNmbr(gabe));
+        World.TapAt(gabe.transform.position + new Vector3(0, 1, 0));
+        Host.Run(4);
+        Assert.Equal(gabe, Object.FindObjectOfType<Story>().SelectedObject);
+        Assert.Equal(0, AnimNmbr(gabe));
+    }
+}
