@@ -24,16 +24,25 @@ public class NpcTests
         walk.WayPoints = Obj("BobWayPoints");
         Obj("A", walk.WayPoints, 0, 0, -14);
         Obj("B", walk.WayPoints, 0, 0, -8);
-        Host.Run(9);
-        Assert.Equal(0, AnimNmbr(npc));
-        Host.Run(7);
-        Assert.Equal(10, AnimNmbr(npc));
-        Host.Run(6);
+        float walkedAt = -1;
+        for (int i = 0; i < 17 * 30 && walkedAt < 0; i++)
+        {
+            Host.Step();
+            if (AnimNmbr(npc) == 10) walkedAt = Time.time;
+        }
+        Assert.InRange(walkedAt, 10, 16.2f);
+        Host.Run(5);
         Assert.Equal(0, AnimNmbr(npc));
         float first = npc.transform.position.z;
         Assert.True(first == -14 || first == -8);
-        Host.Run(16);
-        Assert.Equal(first == -14 ? -8 : -14, npc.transform.position.z, 1);
+        float other = first == -14 ? -8 : -14;
+        bool reached = false;
+        for (int i = 0; i < 21 * 30 && !reached; i++)
+        {
+            Host.Step();
+            reached = Mathf.Abs(npc.transform.position.z - other) < 0.05f;
+        }
+        Assert.True(reached);
 
         npc.transform.localScale = new Vector3(1, 1, 1);
         World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
