@@ -1,0 +1,167 @@
+using UnityEngine;
+using UnityEngine.Playables;
+using Xunit;
+using static OpeningRoom;
+
+/// J24 street cars, J25 cinema bars, J26 touch effects, J27 play when visible, J28 story point sounds, on the opening room.
+public class SceneScriptTests
+{
+    static CarController Car => Object.FindObjectOfType<CarController>();
+
+    [Fact]
+    public void J24_CarsDriveToTheEndStopForACharacterInFrontAndComeAgain()
+    {
+        World.Room();
+        GameObject carPrefab = Obj("Vcl020_Car");
+        carPrefab.AddComponent<CarController>().DistanceLimit = 15;
+        carPrefab.GetComponent<CarController>().CarSprite = Obj("CarSprite", carPrefab);
+        Host.RegisterPrefab("Vcl020_Car", carPrefab);
+        GameObject walker = Obj("Pedestrian", null, 0, 0, 0, "Character");
+        CarOnStreet street = Obj("CarOnStreet").AddComponent<CarOnStreet>();
+        street.CarPrefab = carPrefab;
+        street.RespawnPoint = Obj("RespawnPoint", null, 0, 0, 20);
+        street.EndPoint = Obj("EndPoint", null, 0, 0, -20);
+        Host.Run(1);
+        CarController car = Car;
+        Assert.Equal("Vcl020_Car(Clone)", car.name);
+        Assert.Equal("Right", car.Side);
+        Assert.Equal(17, car.transform.position.z, 1);
+
+        Host.Run(12);
+        float stoppedAt = car.transform.position.z;
+        Assert.InRange(stoppedAt, 1, 15);
+        Assert.True(car.CurSpeed < 0.01f);
+
+        walker.transform.position = new Vector3(10, 0, 0);
+        Host.Run(2);
+        Assert.Equal(stoppedAt, car.transform.position.z);
+        Host.Run(12);
+        Assert.True(car == null);
+        Assert.NotNull(Car);
+        Assert.InRange(Car.transform.position.z, 0, 20);
+    }
+
+    [Fact]
+    public void J25_TheCinemaBarsShowWhileAnAutoPathRuns()
+    {
+        World.Room(storyPoint: 10);
+        Animator bars = Obj("CinemaBars").AddComponent<Animator>();
+        bars.gameObject.AddComponent<CinemaBarUIManage>();
+        Host.Run(1);
+        Assert.True(bars.GetBool("IsCinema"));
+        Host.Run(10);
+        Assert.False(bars.GetBool("IsCinema"));
+    }
+
+    static TouchEffects Effects()
+    {
+        TouchEffects effects = Obj("TouchEffects").AddComponent<TouchEffects>();
+        effects.ScreenTarget = new GameObject("ScreenTarget", typeof(RectTransform)).transform;
+        effects.TouchEffectPrefabs = Host.RegisterPrefab("Ring", new GameObject("Ring", typeof(RectTransform)));
+        effects.ItemEffectPrefabs = Host.RegisterPrefab("Sparkle", Obj("Sparkle"));
+        return effects;
+    }
+
+    [Fact]
+    public void J26_ATapShowsARingAndATapOnAnItemAnEffectAtTheItemEachRemovedAfterAWhile()
+    {
+        World.Room();
+        TouchEffects effects = Effects();
+        Vector2 floor = ScreenPoint(new Vector3(0, 0, -3));
+        Host.Tap(floor);
+        Transform ring = effects.ScreenTarget.GetChild(0);
+        Assert.Equal(floor.x, ring.position.x);
+        Assert.Equal(1920 / 4.5f, ((RectTransform)ring).sizeDelta.x, 1);
+        Host.Run(0.7f);
+        Assert.Equal(0, effects.ScreenTarget.childCount);
+
+        GameObject lamp = GameObject.Find("It020_RmFr_Lamp");
+        Host.Tap(ScreenPoint(lamp.transform.position + new Vector3(0, 1, 0)));
+        GameObject sparkle = GameObject.Find("Sparkle(Clone)");
+        Assert.Equal(lamp.GetComponent<Collider>().bounds.center + new Vector3(-0.5f, 0, 0), sparkle.transform.position);
+        Assert.Equal(0, effects.ScreenTarget.childCount);
+        Host.Run(2.3f);
+        Assert.Null(GameObject.Find("Sparkle(Clone)"));
+    }
+
+    [Fact]
+    public void TouchEffectsKeepToTheirStoryPointsAndShowNoRingDuringAnAutoPath()
+    {
+        World.Room();
+        TouchEffects effects = Effects();
+        effects.EnableWithStoryPoint = true;
+        effects.StartStoryPoint = 10;
+        Host.Tap(ScreenPoint(new Vector3(0, 0, -3)));
+        Assert.Equal(0, effects.ScreenTarget.childCount);
+
+        effects.StartStoryPoint = 0;
+        Object.FindObjectOfType<Gesture_system>().AutoPath = true;
+        Host.Tap(ScreenPoint(new Vector3(0, 0, -3)));
+        Assert.Equal(0, effects.ScreenTarget.childCount);
+    }
+
+    [Fact]
+    public void J27_TheAnimationTimelineAndSoundRunOnlyWhileTheObjectIsSeen()
+    {
+        World.Room();
+        GameObject screen = Obj("TvScreen");
+        Renderer renderer = screen.AddComponent<MeshRenderer>();
+        Animator animator = screen.AddComponent<Animator>();
+        PlayableDirector director = screen.AddComponent<PlayableDirector>();
+        AudioSource audio = screen.AddComponent<AudioSource>();
+        PlayAnimWhenVisible play = screen.AddComponent<PlayAnimWhenVisible>();
+        play.UseTimeLine = play.UseAudioSource = true;
+        play.DelayInSecs = 1;
+        play.ResetInSecs = 2;
+        Host.Step();
+        Assert.False(animator.enabled || director.enabled || audio.enabled);
+
+        renderer.isVisible = true;
+        Host.Run(0.9f);
+        Assert.False(animator.enabled);
+        Host.Run(0.3f);
+        Assert.True(animator.enabled && director.enabled && director.playing && audio.enabled);
+        Host.Run(1);
+        Assert.True(director.time > 0.5);
+
+        renderer.isVisible = false;
+        Host.Step();
+        Assert.False(audio.enabled);
+        Assert.True(animator.enabled);
+        Host.Run(2.2f);
+        Assert.False(animator.enabled || director.enabled);
+        Assert.True(director.time < 0.1);
+    }
+
+    [Fact]
+    public void J28_AStoryPointChangePlaysTheRewardOrTheProgressSound()
+    {
+        World.Room();
+        GameObject sounds = Obj("StoryPointSounds");
+        AudioSource reward = sounds.AddComponent<AudioSource>();
+        reward.clip = new AudioClip { length = 2 };
+        AudioSource progress = Obj("Progress", sounds).AddComponent<AudioSource>();
+        progress.clip = new AudioClip { length = 1 };
+        PlayAudioOnStoryPoints play = sounds.AddComponent<PlayAudioOnStoryPoints>();
+        play.RewardStoryPoints = new[] { 20 };
+        play.ExcludeStoryPoints = new[] { 30 };
+        StatQuo statQuo = Object.FindObjectOfType<StatQuo>();
+        Host.Run(1);
+        Assert.False(reward.isPlaying || progress.isPlaying);
+
+        statQuo.StoryPoint = 20;
+        Host.Step();
+        Assert.True(reward.isPlaying);
+        Assert.False(progress.isPlaying);
+        Host.Run(3);
+
+        statQuo.StoryPoint = 30;
+        Host.Step();
+        Assert.False(reward.isPlaying || progress.isPlaying);
+
+        statQuo.StoryPoint = 31;
+        Host.Step();
+        Assert.True(progress.isPlaying);
+        Assert.False(reward.isPlaying);
+    }
+}
