@@ -147,7 +147,6 @@ namespace UnityEngine
         float startedAt = float.NegativeInfinity;
         public bool isPlaying => isActiveAndEnabled && clip != null && Time.time - startedAt < clip.length;
         public void Play() { if (isActiveAndEnabled) startedAt = Time.time; }
-        public void Stop() => startedAt = float.NegativeInfinity;
     }
 
     public class TextAsset : Object
@@ -181,7 +180,6 @@ namespace UnityEngine
         }
         public static void SetString(string key, string value) { var p = Read(); p[key] = value; Write(p); }
         public static string GetString(string key, string defaultValue = "") => Read().TryGetValue(key, out string v) ? v : defaultValue;
-        public static bool HasKey(string key) => Read().ContainsKey(key);
         public static void DeleteAll() => Write(new Dictionary<string, string>());
         public static void Save() { }
     }

@@ -22,13 +22,11 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => IsNull(this) ? "null" : name;
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Scene.Copy(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Scene.Copy(original, null, (position, rotation));
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Scene.Copy(original, parent, null);
 
         public static void Destroy(Object o) { if (o) Scene.destroyQueue.Add(o); }
-        public static void Destroy(Object o, float t) { if (o) Scene.destroyLater.Add((o, Time.time + t)); }
         public static void DestroyImmediate(Object o, bool allowDestroyingAssets = false) { if (o) Scene.DestroyNow(o); }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -66,7 +64,6 @@ namespace UnityEngine
             activeSelf_ = value;
             if (value) Scene.AwakeNewlyActive(this);
         }
-        public bool CompareTag(string t) => tag == t;
 
         public Component AddComponent(Type type)
         {
@@ -209,7 +206,6 @@ namespace UnityEngine
             Scene.Step(this, c);
             return c;
         }
-        public void StopAllCoroutines() => coroutines.Clear();
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -22,7 +22,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in Scene.all.ToList()) { g.destroyed = true; g.components.ForEach(c => c.destroyed = true); }
-            Scene.all.Clear(); Scene.destroyQueue.Clear(); Scene.destroyLater.Clear(); Scene.overlaps.Clear();
+            Scene.all.Clear(); Scene.destroyQueue.Clear(); Scene.overlaps.Clear();
             scenes.Clear(); resources.Clear(); Log.Clear();
             Playing = false; SceneManager.active = ""; SceneManager.pending = null;
             Time.time = 0; Time.deltaTime = 0; Time.frameCount = 0;
@@ -66,7 +66,6 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<(Object obj, float at)> destroyLater = new List<(Object, float)>();
         internal static HashSet<(Collider, Collider)> overlaps = new HashSet<(Collider, Collider)>();
 
         internal static IEnumerable<GameObject> Objects() => all.Where(g => g.InScene).ToList();
@@ -134,7 +133,6 @@ namespace UnityEngine
                 foreach (Coroutine c in m.coroutines.ToList()) if (!m.destroyed && Ready(c)) Step(m, c);
             }
             Triggers();
-            foreach (var (o, at) in destroyLater.ToList()) if (Time.time >= at) { destroyQueue.Add(o); destroyLater.Remove((o, at)); }
             foreach (Object o in destroyQueue.ToList()) DestroyNow(o);
             destroyQueue.Clear();
             SceneManager.Activate();
@@ -274,14 +272,12 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate = -1;
-        public static bool isPlaying => Host.Playing;
         public static bool IsPlaying(Object o) => Host.Playing;
     }
 
     public static class Debug
     {
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write(message?.ToString() ?? "Null");
         public static void LogError(object message) => Write(message?.ToString() ?? "Null");
         static void Write(string line)
         {

@@ -81,4 +81,15 @@ public class WalkTests
         World.Room(storyPoint: 0);
         Assert.Equal(GameObject.Find("StartWhenPreviousSceneIsNull").transform.position, Player.transform.position);
     }
+
+    [Fact]
+    public void AWrongDirectionItemStopsTheWalkAndIsSelected()
+    {
+        World.Room(register: () => OpeningRoom.Event("SE070_RmFr_WrongDirection_0", 1));
+        GameObject wrong = OpeningRoom.Tappable("SE070_RmFr_WrongDirection", 0, -8, "Item");
+        World.TapAt(wrong.transform.position + new Vector3(0, 1, 0));
+        Host.Run(9);
+        Assert.InRange(Player.transform.position.z, -6.1f, -5.9f);
+        Assert.Equal(wrong, Object.FindObjectOfType<Story>().SelectedObject);
+    }
 }
