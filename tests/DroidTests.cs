@@ -65,14 +65,16 @@ public class DroidTests
     [Fact]
     public void J9_ADroidFollowsItsNpcOnTheSideTheNpcFaces()
     {
-        World.Room();
-        GameObject npc = GameObject.Find("SE010_RmFr_Mel");
-        GameObject droid = Walker("Chr031_Drd_AI_WalkPath", 1);
-        DroidForNPC droidForNPC = droid.AddComponent<DroidForNPC>();
-        droidForNPC.Character = npc;
-        Host.Run(0.2f);
+        GameObject npc = null, droid = null;
+        World.Room(build: () =>
+        {
+            npc = GameObject.Find("SE010_RmFr_Mel");
+            droid = Walker("Chr031_Drd_AI_WalkPath", 1);
+            droid.transform.position = new Vector3(0, 0, -3);
+            droid.AddComponent<DroidForNPC>().Character = npc;
+        });
         Assert.Equal(10, droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
-        Host.Run(4);
+        Host.Run(8);
         Assert.Equal(npc.transform.position.z - 1.2f, droid.transform.position.z, 1);
         Assert.Equal(0, droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
 

@@ -15,9 +15,9 @@ public class EventTests
     [Fact]
     public void J4_TappingAnNpcRunsItsEventAndTheYesAnswerAppliesItsResultsAfterTheEvent()
     {
-        World.Room();
-        GameObject npc = GameObject.Find("SE010_RmFr_Mel");
-        Outline outline = npc.AddComponent<Outline>();
+        Outline outline = null;
+        World.Room(build: () => outline = GameObject.Find("SE010_RmFr_Mel").AddComponent<Outline>());
+        GameObject npc = outline.gameObject;
         World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
         Host.Run(10);
         Assert.Equal("SE010_RmFr_Mel_0(Clone)", Story.CurStoryEvent.name);
@@ -43,9 +43,12 @@ public class EventTests
     [Fact]
     public void StoryLoadsTheNewestEventAtOrBelowTheStoryPointOrARandomVariant()
     {
-        World.Room();
-        OpeningRoom.Event("SE010_RmFr_Mel_7", 1);
-        for (int i = 0; i < 4; i++) OpeningRoom.Event("SE030_RmFr_Tvvar_" + i, 1);
+        GameObject tv = null;
+        World.Room(register: () =>
+        {
+            OpeningRoom.Event("SE010_RmFr_Mel_7", 1);
+            for (int i = 0; i < 4; i++) OpeningRoom.Event("SE030_RmFr_Tvvar_" + i, 1);
+        }, build: () => tv = OpeningRoom.Tappable("SE030_RmFr_Tvvar", 0, 3, "Item"));
         StatQuo.StoryPoint = 9;
         Story.SelectedObject = GameObject.Find("SE010_RmFr_Mel");
         Host.Step();
@@ -63,7 +66,6 @@ public class EventTests
         TapAnywhere();
         Assert.Equal(6, StatQuo.StoryPoint);
 
-        GameObject tv = OpeningRoom.Tappable("SE030_RmFr_Tvvar", 0, 3, "Item");
         Story.SelectedObject = tv;
         Host.Step();
         Assert.StartsWith("SE030_RmFr_Tvvar_", Story.CurStoryEvent.name);
@@ -72,14 +74,21 @@ public class EventTests
     [Fact]
     public void EventResultsAddOrTakeItemsAndTheSellAnswerAppliesItsOwnResult()
     {
-        World.Room();
-        OpeningRoom.Event("It040_RmFr_Box_0", 1, e => e.ResultOfEvent.AddItem = "-It020_RmFr_Lamp");
-        OpeningRoom.Event("SE050_RmFr_Trader_0", 1, e =>
+        GameObject box = null, trader = null;
+        World.Room(register: () =>
         {
-            e.QuestionPanel = 0;
-            e.GiveSellRefuse = true;
-            e.ResultOfSELL.AddBatteries = 25;
-            e.ResultOfYES.AddBatteries = 1;
+            OpeningRoom.Event("It040_RmFr_Box_0", 1, e => e.ResultOfEvent.AddItem = "-It020_RmFr_Lamp");
+            OpeningRoom.Event("SE050_RmFr_Trader_0", 1, e =>
+            {
+                e.QuestionPanel = 0;
+                e.GiveSellRefuse = true;
+                e.ResultOfSELL.AddBatteries = 25;
+                e.ResultOfYES.AddBatteries = 1;
+            });
+        }, build: () =>
+        {
+            box = OpeningRoom.Tappable("It040_RmFr_Box", 0, 3, "Item");
+            trader = OpeningRoom.Tappable("SE050_RmFr_Trader", 0, -3, "NPC");
         });
         GameObject lamp = GameObject.Find("It020_RmFr_Lamp");
         Story.SelectedObject = lamp;
@@ -88,12 +97,12 @@ public class EventTests
         TapAnywhere();
         Assert.Equal(1, StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
 
-        Story.SelectedObject = OpeningRoom.Tappable("It040_RmFr_Box", 0, 3, "Item");
+        Story.SelectedObject = box;
         Host.Step();
         TapAnywhere();
         Assert.Equal(0, StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
 
-        Story.SelectedObject = OpeningRoom.Tappable("SE050_RmFr_Trader", 0, -3, "NPC");
+        Story.SelectedObject = trader;
         Host.Run(0.3f);
         Assert.True(Story.Buttons_GiveSellRefuse.activeSelf);
         Assert.True(OpeningRoom.Answer("SELL"));

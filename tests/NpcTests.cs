@@ -18,12 +18,15 @@ public class NpcTests
     [Fact]
     public void J10_AnNpcIdlesThenWalksToAnotherWaypointAndStopsToFaceThePlayerWhenTapped()
     {
-        World.Room(register: () => Event("SE040_RmFr_Bob_0", 1));
-        GameObject npc = Npc("SE040_RmFr_Bob", -10);
-        NPCRandomWalk walk = npc.AddComponent<NPCRandomWalk>();
-        walk.WayPoints = Obj("BobWayPoints");
-        Obj("A", walk.WayPoints, 0, 0, -14);
-        Obj("B", walk.WayPoints, 0, 0, -8);
+        GameObject npc = null;
+        World.Room(register: () => Event("SE040_RmFr_Bob_0", 1), build: () =>
+        {
+            npc = Npc("SE040_RmFr_Bob", -10);
+            NPCRandomWalk walk = npc.AddComponent<NPCRandomWalk>();
+            walk.WayPoints = Obj("BobWayPoints");
+            Obj("A", walk.WayPoints, 0, 0, -14);
+            Obj("B", walk.WayPoints, 0, 0, -8);
+        });
         float walkedAt = -1;
         for (int i = 0; i < 17 * 30 && walkedAt < 0; i++)
         {
@@ -54,11 +57,14 @@ public class NpcTests
     [Fact]
     public void J11_DuringAnEventNearThePlayerTheNpcTurnsToThePlayerAndBackAfterwards()
     {
-        World.Room();
-        GameObject npc = GameObject.Find("SE010_RmFr_Mel");
-        NPCLookAt lookAt = npc.AddComponent<NPCLookAt>();
-        lookAt.StartSide = NPCLookAt.Type.Left;
-        lookAt.SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
+        GameObject npc = null;
+        World.Room(build: () =>
+        {
+            npc = GameObject.Find("SE010_RmFr_Mel");
+            NPCLookAt lookAt = npc.AddComponent<NPCLookAt>();
+            lookAt.StartSide = NPCLookAt.Type.Left;
+            lookAt.SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
+        });
         World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
         Host.Run(3);
         Assert.Equal(1, npc.transform.localScale.z);
@@ -74,15 +80,18 @@ public class NpcTests
     [Fact]
     public void J12_AtItsStoryPointTheNpcWalksItsWaypointsInOrderThenIdlesAndShrinksInTheYard()
     {
-        World.Room();
-        GameObject npc = Npc("SE060_RmFr_Pla", -10);
-        npc.AddComponent<NPCLookAt>().SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
-        PlaStory story = npc.AddComponent<PlaStory>();
-        GameObject wayPoints = Obj("PlaWayPoints");
-        Obj("W0", wayPoints, 0, 0, -12);
-        Obj("W1", wayPoints, 1, 0, -15);
-        story.storyScripts.Add(new StoryScript { StoryPoint = 6, WayPoints = wayPoints });
-        Host.Run(1);
+        GameObject npc = null;
+        PlaStory story = null;
+        World.Room(build: () =>
+        {
+            npc = Npc("SE060_RmFr_Pla", -10);
+            npc.AddComponent<NPCLookAt>().SetAxisToSetLookAt = NPCLookAt.AxisScale.Z;
+            story = npc.AddComponent<PlaStory>();
+            GameObject wayPoints = Obj("PlaWayPoints");
+            Obj("W0", wayPoints, 0, 0, -12);
+            Obj("W1", wayPoints, 1, 0, -15);
+            story.storyScripts.Add(new StoryScript { StoryPoint = 6, WayPoints = wayPoints });
+        });
         Assert.False(story.isCharacterOnStory());
 
         Object.FindObjectOfType<StatQuo>().StoryPoint = 6;
@@ -104,10 +113,12 @@ public class NpcTests
     [Fact]
     public void J13_GabeTalksUntilHeIsSelected()
     {
-        World.Room(register: () => Event("SE020_SrSt_GabeTalk_0", 1));
-        GameObject gabe = Tappable("SE020_SrSt_GabeTalk", 0, -4, "NPC");
-        gabe.AddComponent<GabeStory>();
-        Host.Run(0.2f);
+        GameObject gabe = null;
+        World.Room(register: () => Event("SE020_SrSt_GabeTalk_0", 1), build: () =>
+        {
+            gabe = Tappable("SE020_SrSt_GabeTalk", 0, -4, "NPC");
+            gabe.AddComponent<GabeStory>();
+        });
         Assert.Equal(50, AnimNmbr(gabe));
         World.TapAt(gabe.transform.position + new Vector3(0, 1, 0));
         Host.Run(4);

@@ -20,7 +20,7 @@ public class PanelTests
     static RectTransform content;
     static GameObject sequenceMain, barCamera;
 
-    static void Page(List<Panel> panels)
+    static void Page(System.Action build)
     {
         World.Reset();
         Host.RegisterPrefab("10_event/Ev010_HorB/Ev010_HorB_01", Panel("Ev010_HorB_01"));
@@ -40,8 +40,9 @@ public class PanelTests
             content = (RectTransform)contentObject.transform;
             content.sizeDelta = new Vector2(1080, 1920);
             barCamera = Obj("BarCamera", null, 0, 0, -10);
-            Obj("PanelLog").AddComponent<PanelLog>().panelList = panels;
+            Obj("PanelLog").AddComponent<PanelLog>().panelList = Log();
             sequenceMain = Obj("SequenceMain", canvas);
+            build();
         });
         Host.LoadScene("Page");
     }
@@ -52,23 +53,22 @@ public class PanelTests
         new Panel("Ev010_HorB_01", "Bg040_Plnt_01_Ext", "Chr020_Mel_Talk_01", "It030_JkYd_030_Gear", "Mel", "Gear", "Planet", 5),
     };
 
-    static T Loader<T>(bool sequence) where T : Component
+    static LoadPanels Loader(bool sequence)
     {
-        T loader = sequenceMain.AddComponent<T>();
-        loader.GetType().GetField("IsSequenceInGame").SetValue(loader, sequence);
-        loader.GetType().GetField("PanelLog").SetValue(loader, GameObject.Find("PanelLog"));
-        loader.GetType().GetField("ParentContent").SetValue(loader, content.gameObject);
-        loader.GetType().GetField("Camera").SetValue(loader, barCamera);
-        loader.GetType().GetField("SequenceMain").SetValue(loader, sequenceMain);
+        LoadPanels loader = sequenceMain.AddComponent<LoadPanels>();
+        loader.IsSequenceInGame = sequence;
+        loader.PanelLog = GameObject.Find("PanelLog");
+        loader.ParentContent = content.gameObject;
+        loader.Camera = barCamera;
+        loader.SequenceMain = sequenceMain;
         return loader;
     }
 
     [Fact]
     public void LoadPanelsLaysOutEachPanelWithItsArtTextsAndStencils()
     {
-        Page(Log());
-        LoadPanels loadPanels = Loader<LoadPanels>(false);
-        Host.Step();
+        LoadPanels loadPanels = null;
+        Page(() => loadPanels = Loader(false));
         Host.Step();
         Assert.Equal(2, content.childCount);
         Transform first = content.GetChild(0);
@@ -88,8 +88,8 @@ public class PanelTests
     [Fact]
     public void J22_InSequenceModeThePanelsDropInOneByOneOverTheBlackPlaneAndAreClearedAtTheEnd()
     {
-        Page(Log());
-        LoadPanels loadPanels = Loader<LoadPanels>(true);
+        LoadPanels loadPanels = null;
+        Page(() => loadPanels = Loader(true));
         Host.Run(0.5f);
         Assert.NotNull(content.Find("Ev005_PlaneBlack(Clone)"));
         GameObject first = loadPanels.PanelArray[0], second = loadPanels.PanelArray[1];
@@ -106,8 +106,15 @@ public class PanelTests
     [Fact]
     public void J23_TheTransitionFadesTheBlackPlaneInDropsThePanelsThenClearsIt()
     {
-        Page(Log());
-        LoadTransPanels trans = Loader<LoadTransPanels>(true);
+        LoadTransPanels trans = null;
+        Page(() =>
+        {
+            trans = sequenceMain.AddComponent<LoadTransPanels>();
+            trans.PanelLog = GameObject.Find("PanelLog");
+            trans.ParentContent = content.gameObject;
+            trans.Camera = barCamera;
+            trans.SequenceMain = sequenceMain;
+        });
         Host.Run(1);
         Renderer plane = content.Find("Ev005_PlaneBG(Clone)").GetComponent<Renderer>();
         Assert.True(plane.material.color.a > 0.9f);
@@ -121,10 +128,13 @@ public class PanelTests
 
     static RotateCameraUser Rotator(Vector3 camera, float aim = 0)
     {
-        Page(Log());
-        RotateCameraUser rotate = Obj("Rotate").AddComponent<RotateCameraUser>();
-        rotate.Camera = Obj("Cam", null, camera.x, camera.y, camera.z);
-        rotate.AimPanelsAtCamera = aim;
+        RotateCameraUser rotate = null;
+        Page(() =>
+        {
+            rotate = Obj("Rotate").AddComponent<RotateCameraUser>();
+            rotate.Camera = Obj("Cam", null, camera.x, camera.y, camera.z);
+            rotate.AimPanelsAtCamera = aim;
+        });
         return rotate;
     }
 
@@ -182,11 +192,14 @@ public class PanelTests
     [Fact]
     public void J29_StencilPickerSetsItsStencilOnEveryRendererBelowIt()
     {
-        Page(Log());
-        StencilPicker picker = Obj("Picker").AddComponent<StencilPicker>();
-        picker.Stencil = 7;
-        Renderer child = Obj("Child", picker.gameObject).AddComponent<MeshRenderer>();
-        Renderer grandChild = Obj("GrandChild", child.gameObject).AddComponent<SpriteRenderer>();
+        Renderer child = null, grandChild = null;
+        Page(() =>
+        {
+            StencilPicker picker = Obj("Picker").AddComponent<StencilPicker>();
+            picker.Stencil = 7;
+            child = Obj("Child", picker.gameObject).AddComponent<MeshRenderer>();
+            grandChild = Obj("GrandChild", child.gameObject).AddComponent<SpriteRenderer>();
+        });
         Host.Step();
         Assert.Equal(7, child.material.GetFloat("_Stencil"));
         Assert.Equal(7, grandChild.material.GetFloat("_Stencil"));

@@ -20,9 +20,7 @@ public class PathTests
     [Fact]
     public void J16_EnteringTheFirstTargetWalksThePlayerThroughTheTargetsWithGesturesStopped()
     {
-        World.Room();
-        AutoPathSystem path = Obj("AutoPath").AddComponent<AutoPathSystem>();
-        path.TargetOrder = new[] { Area("T0", -2), Area("T1", -5), Area("T2", -8) };
+        World.Room(build: () => Obj("AutoPath").AddComponent<AutoPathSystem>().TargetOrder = new[] { Area("T0", -2), Area("T1", -5), Area("T2", -8) });
         World.TapAt(new Vector3(0, 0, -2));
         Host.Run(2.5f);
         Assert.True(Gesture.StopGesture);
@@ -37,10 +35,12 @@ public class PathTests
     [Fact]
     public void WithTouchOnDoorTheAutoPathWaitsForADoorTap()
     {
-        World.Room();
-        AutoPathSystem path = Obj("AutoPath").AddComponent<AutoPathSystem>();
-        path.TouchOnDoor = true;
-        path.TargetOrder = new[] { Area("T0", -2), Area("T1", -5) };
+        World.Room(build: () =>
+        {
+            AutoPathSystem path = Obj("AutoPath").AddComponent<AutoPathSystem>();
+            path.TouchOnDoor = true;
+            path.TargetOrder = new[] { Area("T0", -2), Area("T1", -5) };
+        });
         World.TapAt(new Vector3(0, 0, -2));
         Host.Run(2.5f);
         Assert.False(Gesture.AutoPath);
@@ -52,13 +52,15 @@ public class PathTests
     [Fact]
     public void J17_TheJunkyardWalksThePlayerInAndShrinksThemThenOutAndGrowsThem()
     {
-        World.Room();
-        JunkyardAutoPath yard = Obj("Junkyard").AddComponent<JunkyardAutoPath>();
-        yard.DoorPoint = Area("DoorPoint", -1);
-        yard.DoorArea = Area("DoorArea", -3);
-        yard.CenterPoint = Area("CenterPoint", -5);
-        yard.InYardArea = Area("InYardArea", -7);
-        yard.InYardPoint = Area("InYardPoint", -10);
+        World.Room(build: () =>
+        {
+            JunkyardAutoPath yard = Obj("Junkyard").AddComponent<JunkyardAutoPath>();
+            yard.DoorPoint = Area("DoorPoint", -1);
+            yard.DoorArea = Area("DoorArea", -3);
+            yard.CenterPoint = Area("CenterPoint", -5);
+            yard.InYardArea = Area("InYardArea", -7);
+            yard.InYardPoint = Area("InYardPoint", -10);
+        });
         World.TapAt(new Vector3(0, 0, -3));
         Host.Run(3);
         Assert.True(Gesture.StopGesture);
@@ -77,10 +79,12 @@ public class PathTests
     [Fact]
     public void J19_AtItsStoryPointThePlayerInsideTheAutoTalkAreaSelectsTheNamedObject()
     {
-        World.Room();
-        AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
-        talk.StoryPoint = 5;
-        talk.NameOfStory = "SE010_RmFr_Mel";
+        World.Room(build: () =>
+        {
+            AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
+            talk.StoryPoint = 5;
+            talk.NameOfStory = "SE010_RmFr_Mel";
+        });
         World.TapAt(new Vector3(0, 0, -6));
         Host.Run(2.5f);
         Assert.Equal(GameObject.Find("SE010_RmFr_Mel"), Object.FindObjectOfType<Story>().SelectedObject);
@@ -91,13 +95,15 @@ public class PathTests
     [Fact]
     public void WithATargetPointAutoTalkFirstWalksThePlayerThereInCinemaMode()
     {
-        World.Room();
-        AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
-        talk.StoryPoint = 5;
-        talk.NameOfStory = "SE010_RmFr_Mel";
-        talk.GoToTargetPoint = true;
-        talk.ActiveCinemaModeWhileWalkToTarget = true;
-        talk.TargetPoint = Obj("TalkTarget", null, 0, 0, -8);
+        World.Room(build: () =>
+        {
+            AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
+            talk.StoryPoint = 5;
+            talk.NameOfStory = "SE010_RmFr_Mel";
+            talk.GoToTargetPoint = true;
+            talk.ActiveCinemaModeWhileWalkToTarget = true;
+            talk.TargetPoint = Obj("TalkTarget", null, 0, 0, -8);
+        });
         World.TapAt(new Vector3(0, 0, -3));
         Host.Run(3);
         Assert.True(Gesture.AutoPath);

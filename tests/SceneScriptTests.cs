@@ -11,17 +11,21 @@ public class SceneScriptTests
     [Fact]
     public void J24_CarsDriveToTheEndStopForACharacterInFrontAndComeAgain()
     {
-        World.Room();
-        GameObject carPrefab = Obj("Vcl020_Car");
-        carPrefab.AddComponent<CarController>().DistanceLimit = 15;
-        carPrefab.GetComponent<CarController>().CarSprite = Obj("CarSprite", carPrefab);
-        Host.RegisterPrefab("Vcl020_Car", carPrefab);
-        GameObject walker = Obj("Pedestrian", null, 0, 0, 0, "Character");
-        CarOnStreet street = Obj("CarOnStreet").AddComponent<CarOnStreet>();
-        street.CarPrefab = carPrefab;
-        street.RespawnPoint = Obj("RespawnPoint", null, 0, 0, 20);
-        street.EndPoint = Obj("EndPoint", null, 0, 0, -20);
-        Host.Run(1);
+        GameObject carPrefab = null, walker = null;
+        World.Room(register: () =>
+        {
+            carPrefab = Obj("Vcl020_Car");
+            carPrefab.AddComponent<CarController>().DistanceLimit = 15;
+            carPrefab.GetComponent<CarController>().CarSprite = Obj("CarSprite", carPrefab);
+            Host.RegisterPrefab("Vcl020_Car", carPrefab);
+        }, build: () =>
+        {
+            walker = Obj("Pedestrian", null, 0, 0, 0, "Character");
+            CarOnStreet street = Obj("CarOnStreet").AddComponent<CarOnStreet>();
+            street.CarPrefab = carPrefab;
+            street.RespawnPoint = Obj("RespawnPoint", null, 0, 0, 20);
+            street.EndPoint = Obj("EndPoint", null, 0, 0, -20);
+        });
         CarController car = Car;
         Assert.Equal("Vcl020_Car(Clone)", car.name);
         Assert.Equal("Right", car.Side);
@@ -44,10 +48,12 @@ public class SceneScriptTests
     [Fact]
     public void J25_TheCinemaBarsShowWhileAnAutoPathRuns()
     {
-        World.Room(storyPoint: 10);
-        Animator bars = Obj("CinemaBars").AddComponent<Animator>();
-        bars.gameObject.AddComponent<CinemaBarUIManage>();
-        Host.Run(1);
+        Animator bars = null;
+        World.Room(storyPoint: 10, build: () =>
+        {
+            bars = Obj("CinemaBars").AddComponent<Animator>();
+            bars.gameObject.AddComponent<CinemaBarUIManage>();
+        });
         Assert.True(bars.GetBool("IsCinema"));
         Host.Run(10);
         Assert.False(bars.GetBool("IsCinema"));
@@ -65,8 +71,8 @@ public class SceneScriptTests
     [Fact]
     public void J26_ATapShowsARingAndATapOnAnItemAnEffectAtTheItemEachRemovedAfterAWhile()
     {
-        World.Room();
-        TouchEffects effects = Effects();
+        TouchEffects effects = null;
+        World.Room(build: () => effects = Effects());
         Vector2 floor = ScreenPoint(new Vector3(0, 0, -3));
         Host.Tap(floor);
         Transform ring = effects.ScreenTarget.GetChild(0);
@@ -87,10 +93,13 @@ public class SceneScriptTests
     [Fact]
     public void TouchEffectsKeepToTheirStoryPointsAndShowNoRingDuringAnAutoPath()
     {
-        World.Room();
-        TouchEffects effects = Effects();
-        effects.EnableWithStoryPoint = true;
-        effects.StartStoryPoint = 10;
+        TouchEffects effects = null;
+        World.Room(build: () =>
+        {
+            effects = Effects();
+            effects.EnableWithStoryPoint = true;
+            effects.StartStoryPoint = 10;
+        });
         Host.Tap(ScreenPoint(new Vector3(0, 0, -3)));
         Assert.Equal(0, effects.ScreenTarget.childCount);
 
@@ -103,17 +112,22 @@ public class SceneScriptTests
     [Fact]
     public void J27_TheAnimationTimelineAndSoundRunOnlyWhileTheObjectIsSeen()
     {
-        World.Room();
-        GameObject screen = Obj("TvScreen");
-        Renderer renderer = screen.AddComponent<MeshRenderer>();
-        Animator animator = screen.AddComponent<Animator>();
-        PlayableDirector director = screen.AddComponent<PlayableDirector>();
-        AudioSource audio = screen.AddComponent<AudioSource>();
-        PlayAnimWhenVisible play = screen.AddComponent<PlayAnimWhenVisible>();
-        play.UseTimeLine = play.UseAudioSource = true;
-        play.DelayInSecs = 1;
-        play.ResetInSecs = 2;
-        Host.Step();
+        Renderer renderer = null;
+        Animator animator = null;
+        PlayableDirector director = null;
+        AudioSource audio = null;
+        World.Room(build: () =>
+        {
+            GameObject screen = Obj("TvScreen");
+            renderer = screen.AddComponent<MeshRenderer>();
+            animator = screen.AddComponent<Animator>();
+            director = screen.AddComponent<PlayableDirector>();
+            audio = screen.AddComponent<AudioSource>();
+            PlayAnimWhenVisible play = screen.AddComponent<PlayAnimWhenVisible>();
+            play.UseTimeLine = play.UseAudioSource = true;
+            play.DelayInSecs = 1;
+            play.ResetInSecs = 2;
+        });
         Assert.False(animator.enabled || director.enabled || audio.enabled);
 
         renderer.isVisible = true;
@@ -136,17 +150,19 @@ public class SceneScriptTests
     [Fact]
     public void J28_AStoryPointChangePlaysTheRewardOrTheProgressSound()
     {
-        World.Room();
-        GameObject sounds = Obj("StoryPointSounds");
-        AudioSource reward = sounds.AddComponent<AudioSource>();
-        reward.clip = new AudioClip { length = 2 };
-        AudioSource progress = Obj("Progress", sounds).AddComponent<AudioSource>();
-        progress.clip = new AudioClip { length = 1 };
-        PlayAudioOnStoryPoints play = sounds.AddComponent<PlayAudioOnStoryPoints>();
-        play.RewardStoryPoints = new[] { 20 };
-        play.ExcludeStoryPoints = new[] { 30 };
+        AudioSource reward = null, progress = null;
+        World.Room(build: () =>
+        {
+            GameObject sounds = Obj("StoryPointSounds");
+            reward = sounds.AddComponent<AudioSource>();
+            reward.clip = new AudioClip { length = 2 };
+            progress = Obj("Progress", sounds).AddComponent<AudioSource>();
+            progress.clip = new AudioClip { length = 1 };
+            PlayAudioOnStoryPoints play = sounds.AddComponent<PlayAudioOnStoryPoints>();
+            play.RewardStoryPoints = new[] { 20 };
+            play.ExcludeStoryPoints = new[] { 30 };
+        });
         StatQuo statQuo = Object.FindObjectOfType<StatQuo>();
-        Host.Run(1);
         Assert.False(reward.isPlaying || progress.isPlaying);
 
         statQuo.StoryPoint = 20;

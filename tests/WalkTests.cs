@@ -51,12 +51,14 @@ public class WalkTests
     [Fact]
     public void AnItemTargetWalksToItsTargetAndLooksToItsSide()
     {
-        World.Room();
-        OpeningRoom.Event("SE020_RmFr_Sign_0", 1);
-        GameObject sign = OpeningRoom.Tappable("SE020_RmFr_Sign", 0, -8, "Item_Target");
-        ItemTargetTag_AddTarget target = sign.AddComponent<ItemTargetTag_AddTarget>();
-        target.Target = OpeningRoom.Obj("SignTarget", null, 0, 0, -3);
-        target.LookAtSide = ItemTargetTag_AddTarget.Side.Left;
+        GameObject sign = null;
+        World.Room(register: () => OpeningRoom.Event("SE020_RmFr_Sign_0", 1), build: () =>
+        {
+            sign = OpeningRoom.Tappable("SE020_RmFr_Sign", 0, -8, "Item_Target");
+            ItemTargetTag_AddTarget target = sign.AddComponent<ItemTargetTag_AddTarget>();
+            target.Target = OpeningRoom.Obj("SignTarget", null, 0, 0, -3);
+            target.LookAtSide = ItemTargetTag_AddTarget.Side.Left;
+        });
         World.TapAt(sign.transform.position + new Vector3(0, 1, 0));
         Host.Run(4);
         Assert.Equal(-3, Player.transform.position.z, 1);
@@ -85,8 +87,9 @@ public class WalkTests
     [Fact]
     public void AWrongDirectionItemStopsTheWalkAndIsSelected()
     {
-        World.Room(register: () => OpeningRoom.Event("SE070_RmFr_WrongDirection_0", 1));
-        GameObject wrong = OpeningRoom.Tappable("SE070_RmFr_WrongDirection", 0, -8, "Item");
+        GameObject wrong = null;
+        World.Room(register: () => OpeningRoom.Event("SE070_RmFr_WrongDirection_0", 1),
+            build: () => wrong = OpeningRoom.Tappable("SE070_RmFr_WrongDirection", 0, -8, "Item"));
         World.TapAt(wrong.transform.position + new Vector3(0, 1, 0));
         Host.Run(9);
         Assert.InRange(Player.transform.position.z, -6.1f, -5.9f);

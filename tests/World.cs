@@ -32,11 +32,12 @@ static class World
     }
 
     /// The example's opening room, loaded at that story point.
-    public static void Room(int storyPoint = 5, System.Action<SaveGame> set = null, string scene = OpeningRoom.Scene, System.Action register = null)
+    public static void Room(int storyPoint = 5, System.Action<SaveGame> set = null, string scene = OpeningRoom.Scene, System.Action register = null, System.Action build = null)
     {
         World.Reset();
         OpeningRoom.Register();
         register?.Invoke();
+        if (build != null) Host.RegisterScene(scene, () => { OpeningRoom.Build(); build(); });
         var save = new SaveGame { StoryPoint = storyPoint, Batteries = 100, Ship = "St010_Whal",
             Location = "Bg010_Spce_01", CharacterList = { new Character("Chr010_Fer", "Fer", "Room_Location_0", Vector3.zero) },
             RoomList = new RoomVariables[0], CraneStory = new CraneStatData(false, false, false) };
