@@ -20,6 +20,7 @@ static class World
     public static void Reset(string workingDirectory = null)
     {
         Host.Reset();
+        if (Path.GetFileName(PlayerPrefs.FilePath).StartsWith("bathyscaph-prefs-")) File.Delete(PlayerPrefs.FilePath);
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "bathyscaph-prefs-" + Guid.NewGuid() + ".txt");
         Directory.SetCurrentDirectory(workingDirectory ?? Src);
     }
