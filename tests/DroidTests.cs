@@ -33,8 +33,9 @@ public class DroidTests
 
         TalkToMel();
         Assert.True(Droid.GrabItem);
-        Host.Run(4);
+        for (int i = 0; i < 4 * 30 && Droid.GrabItem; i++) Host.Step();
         Assert.False(Droid.GrabItem);
+        Assert.Equal(100, Droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
         Assert.Equal(new[] { "It010_RmFr_Floppy", "It030_JkYd_010_Intake" }, Carried);
         Assert.Equal(2, Droid.ItemCollectPoint.childCount);
         Assert.All(Object.FindObjectsOfType<ItemVariables>(), i => Assert.Equal(Droid.ItemCollectPoint, i.transform.parent));
