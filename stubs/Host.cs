@@ -71,17 +71,24 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Objects() => all.Where(g => g.InScene).ToList();
         static List<MonoBehaviour> Behaviours() => Objects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
+        static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
+
+        /// The script's own message method (Awake, Update, ...), looked up once a type and kept.
+        static MethodInfo Message(Type type, string method, int arguments)
+        {
+            if (messages.TryGetValue((type, method, arguments), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == arguments);
+            return messages[(type, method, arguments)] = found;
+        }
+
         internal static void Invoke(MonoBehaviour m, string method, params object[] args)
         {
-            for (Type t = m.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                MethodInfo mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-                if (mi == null) continue;
-                try { mi.Invoke(m, args); }
-                catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace); }
-                return;
-            }
+            MethodInfo mi = Message(m.GetType(), method, args.Length);
+            if (mi == null) return;
+            try { mi.Invoke(m, args); }
+            catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace); }
         }
 
         internal static void Broadcast(string method, params object[] args)
@@ -214,13 +221,7 @@ namespace UnityEngine
 
         internal static Object Copy(Object original, Transform parent, (Vector3 pos, Quaternion rot)? place)
         {
-            GameObject source = original is Component comp ? comp.gameObject : original as GameObject;
-            if (source == null)
-            {
-                Object copy = (Object)Serializer.CloneObject(original, new Dictionary<Object, Object>());
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original is Component comp ? comp.gameObject : (GameObject)original;
             var map = new Dictionary<Object, Object>();
             GameObject clone = CloneTree(source, map);
             clone.name = source.name + "(Clone)";

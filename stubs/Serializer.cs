@@ -79,13 +79,6 @@ namespace UnityEngine
                     if (!f.IsInitOnly || f.FieldType.IsValueType) yield return f;
         }
 
-        internal static object CloneObject(Object o, Dictionary<Object, Object> map)
-        {
-            object copy = New(o.GetType());
-            foreach (FieldInfo f in EngineFields(o.GetType()).Where(f => !f.IsInitOnly)) f.SetValue(copy, Clone(f.GetValue(o), map));
-            return copy;
-        }
-
         static object Clone(object v, Dictionary<Object, Object> map)
         {
             switch (v)

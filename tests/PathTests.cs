@@ -76,15 +76,18 @@ public class PathTests
         Assert.InRange(Player.transform.localScale.x, 9.5f, 10.1f);
     }
 
+    static AutoTalk TalkToMel()
+    {
+        AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
+        talk.StoryPoint = 5;
+        talk.NameOfStory = "SE010_RmFr_Mel";
+        return talk;
+    }
+
     [Fact]
     public void J19_AtItsStoryPointThePlayerInsideTheAutoTalkAreaSelectsTheNamedObject()
     {
-        World.Room(build: () =>
-        {
-            AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
-            talk.StoryPoint = 5;
-            talk.NameOfStory = "SE010_RmFr_Mel";
-        });
+        World.Room(build: () => TalkToMel());
         World.TapAt(new Vector3(0, 0, -6));
         Host.Run(2.5f);
         Assert.Equal(GameObject.Find("SE010_RmFr_Mel"), Object.FindObjectOfType<Story>().SelectedObject);
@@ -97,9 +100,7 @@ public class PathTests
     {
         World.Room(build: () =>
         {
-            AutoTalk talk = Area("AutoTalk", -3, 2).AddComponent<AutoTalk>();
-            talk.StoryPoint = 5;
-            talk.NameOfStory = "SE010_RmFr_Mel";
+            AutoTalk talk = TalkToMel();
             talk.GoToTargetPoint = true;
             talk.ActiveCinemaModeWhileWalkToTarget = true;
             talk.TargetPoint = Obj("TalkTarget", null, 0, 0, -8);
