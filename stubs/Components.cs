@@ -43,9 +43,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -61,7 +59,7 @@ namespace UnityEngine
                 {
                     if (!c.enabled || !Enter(ray, c.bounds, out float t) || t > best) continue;
                     best = t;
-                    hit = new RaycastHit { point = ray.origin + ray.direction * t, distance = t, collider = c };
+                    hit = new RaycastHit { point = ray.origin + ray.direction * t, collider = c };
                 }
             }
             return hit.collider != null;
@@ -97,6 +95,27 @@ namespace UnityEngine
             float y = (p.y / Screen.height - 0.5f) * 2 * orthographicSize;
             return new Ray(transform.position + transform.right * x + transform.up * y, transform.forward);
         }
+
+        /// Whether the bounds overlap the view box: the screen's rectangle along forward, from Unity's default near (0.3) to far (1000) plane.
+        internal bool Sees(Bounds b)
+        {
+            float halfWidth = orthographicSize * Screen.width / Screen.height;
+            Vector3[] axes = { transform.right, transform.up, transform.forward };
+            float[] from = { -halfWidth, -orthographicSize, 0.3f }, to = { halfWidth, orthographicSize, 1000 };
+            for (int a = 0; a < 3; a++)
+            {
+                float min = float.MaxValue, max = float.MinValue;
+                for (int i = 0; i < 8; i++)
+                {
+                    Vector3 corner = b.center + Vector3.Scale(b.extents, new Vector3(i % 2 * 2 - 1, i / 2 % 2 * 2 - 1, i / 4 * 2 - 1));
+                    float d = Vector3.Dot(corner - transform.position, axes[a]);
+                    min = Math.Min(min, d);
+                    max = Math.Max(max, d);
+                }
+                if (max < from[a] || min > to[a]) return false;
+            }
+            return true;
+        }
     }
 
     public class Material : Object
@@ -112,7 +131,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public bool isVisible;
+        /// Seen by an enabled camera: computed from the scene, as Unity's renderer reports it after culling.
+        public bool isVisible => enabled && go.activeInHierarchy && Object.FindObjectsOfType<Camera>().Any(c => c.enabled && c.Sees(bounds));
         public Vector3 size = Vector3.one;
         public Material sharedMaterial = new Material("Default-Material");
         bool ownMaterial;
@@ -144,9 +164,20 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
+        public bool playOnAwake = true;
         float startedAt = float.NegativeInfinity;
+        bool live;
         public bool isPlaying => isActiveAndEnabled && clip != null && Time.time - startedAt < clip.length;
         public void Play() { if (isActiveAndEnabled) startedAt = Time.time; }
+
+        /// Plays (with Play On Awake) each time it becomes active and enabled; stops when it no longer is.
+        internal override void Sync()
+        {
+            bool now = isActiveAndEnabled;
+            if (now && !live && playOnAwake) Play();
+            if (!now) startedAt = float.NegativeInfinity;
+            live = now;
+        }
     }
 
     public class TextAsset : Object
@@ -232,7 +263,6 @@ namespace UnityEngine.SceneManagement
             AsyncOperation op = pending;
             pending = null;
             UnityEngine.Scene.Load(op.scene);
-            op.isDone = true;
         }
     }
 }
@@ -243,7 +273,6 @@ namespace UnityEngine
     {
         internal string scene;
         public bool allowSceneActivation;
-        public bool isDone { get; internal set; }
     }
 }
 

@@ -62,6 +62,7 @@ namespace UnityEngine
         {
             if (activeSelf_ == value) return;
             activeSelf_ = value;
+            Scene.Sync(this);
             if (value) Scene.AwakeNewlyActive(this);
         }
 
@@ -109,15 +110,17 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
+        internal bool enabled_ = true;
+        public bool enabled { get => enabled_; set { enabled_ = value; Sync(); } }
         public bool isActiveAndEnabled => enabled && go.activeInHierarchy;
+        /// Unity's OnEnable/OnDisable for a built-in component: called when it may have become active and enabled, or stopped being so.
+        internal virtual void Sync() { }
     }
 
     public class Transform : Component, IEnumerable

@@ -52,8 +52,6 @@ namespace UnityEngine
         public static void Move(Vector2 position) => Input.mouse = position;
         public static void Release() => Input.held = false;
         public static void Tap(Vector2 position) { Press(position); Step(); Release(); Step(); }
-        public static void SetKey(string key, bool held) { if (held) Input.keys.Add(key); else Input.keys.Remove(key); }
-        public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
         public static void SetTouches(params Touch[] touches) => Input.touchList = touches;
         public static void SetAcceleration(Vector3 value) => Input.accel = value;
         public static void SetGyro(Vector3 rotationRateUnbiased) => Input.gyro.rate = rotationRateUnbiased;
@@ -103,6 +101,11 @@ namespace UnityEngine
             Invoke(m, "Awake");
         }
 
+        internal static void Sync(GameObject g)
+        {
+            foreach (Behaviour b in g.GetComponentsInChildren<Behaviour>(true)) b.Sync();
+        }
+
         internal static void AwakeNewlyActive(GameObject g)
         {
             foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>()) Awake(m);
@@ -118,6 +121,7 @@ namespace UnityEngine
             Host.loading = true;
             try { build(); } finally { Host.loading = false; }
             foreach (MonoBehaviour m in Behaviours()) Awake(m);
+            foreach (GameObject g in Objects()) Sync(g);
         }
 
         internal static void Frame(float dt)
@@ -230,6 +234,7 @@ namespace UnityEngine
             if (parent != null) clone.transform.SetParent(parent, false);
             if (place.HasValue) { clone.transform.position = place.Value.pos; clone.transform.rotation = place.Value.rot; }
             AwakeNewlyActive(clone);
+            Sync(clone);
             return map[original];
         }
 
@@ -267,7 +272,7 @@ namespace UnityEngine
         public static int width = 1920, height = 1080;
     }
 
-    public enum RuntimePlatform { WindowsEditor, WindowsPlayer, OSXPlayer, LinuxPlayer, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
     public static class Application
     {
@@ -291,7 +296,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
@@ -306,9 +310,8 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector3 mouse;
-        internal static bool held, wasHeld, keyDown;
-        internal static HashSet<string> keys = new HashSet<string>(), prevKeys = new HashSet<string>();
-        internal static Dictionary<string, float> axes = new Dictionary<string, float>();
+        internal static bool held, wasHeld;
+        static Vector3 lastMouse, moved;
         internal static Touch[] touchList = new Touch[0];
         internal static Vector3 accel;
         public static readonly Gyroscope gyro = new Gyroscope();
@@ -316,8 +319,8 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            mouse = Vector3.zero; held = wasHeld = down = up = keyDown = false;
-            keys.Clear(); prevKeys.Clear(); axes.Clear(); touchList = new Touch[0]; accel = Vector3.zero;
+            mouse = lastMouse = moved = Vector3.zero; held = wasHeld = down = up = false;
+            touchList = new Touch[0]; accel = Vector3.zero;
             gyro.rate = Vector3.zero; gyro.enabled = false;
         }
 
@@ -326,17 +329,18 @@ namespace UnityEngine
             down = held && !wasHeld;
             up = !held && wasHeld;
             wasHeld = held;
-            keyDown = keys.Except(prevKeys).Any();
-            prevKeys = new HashSet<string>(keys);
+            moved = mouse - lastMouse;
+            lastMouse = mouse;
         }
 
         public static Vector3 mousePosition => mouse;
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static bool anyKey => held || keys.Count > 0;
-        public static bool anyKeyDown => down || keyDown;
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0;
+        public static bool anyKey => held;
+        public static bool anyKeyDown => down;
+        /// "Mouse X" and "Mouse Y": the mouse's movement in this frame, in pixels times Unity's default sensitivity 0.1.
+        public static float GetAxis(string axisName) => axisName == "Mouse X" ? moved.x * 0.1f : axisName == "Mouse Y" ? moved.y * 0.1f : 0;
         public static int touchCount => touchList.Length;
         public static Touch[] touches => touchList;
         public static Touch GetTouch(int index) => touchList[index];

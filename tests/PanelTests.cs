@@ -142,15 +142,18 @@ public class PanelTests
     public void J21_OnAPcAMouseDragTurnsThePanelWhichEasesBackAfterwards()
     {
         RotateCameraUser rotate = Rotator(new Vector3(0, 0, -10));
-        Host.Run(0.5f);
+        Host.Run(2);
         Assert.InRange(Signed(rotate.transform.localEulerAngles.y), -1, 1);
         Host.Press(new Vector2(500, 500));
-        Host.SetAxis("Mouse X", 20);
-        Host.Run(0.3f);
+        for (int frame = 1; frame <= 9; frame++)
+        {
+            Host.Move(new Vector2(500 + 25 * frame, 500 + 12 * frame));
+            Host.Step();
+        }
         float turned = Signed(rotate.transform.localEulerAngles.y);
         Assert.True(turned < -2);
+        Assert.True(Signed(rotate.transform.localEulerAngles.x) < -2);
         Host.Release();
-        Host.SetAxis("Mouse X", 0);
         Host.Run(5);
         Assert.InRange(Signed(rotate.transform.localEulerAngles.y), turned / 4, 1);
     }

@@ -26,6 +26,7 @@ public class SaveTests
                                  new RoomVariables { RoomCode = "Rm060_Engn" }, new RoomVariables { RoomCode = "Rm900_Lckd" } };
             s.DroidItemCarrying.Add(new DroidCarringData("It030_JkYd_030_Gear"));
             s.CraneStory = new CraneStatData(true, false, true);
+            s.CurMission = new Mission { EndTime = 638712345678901234, PlanetEndTime = 638712351678901234 };
         }));
         Host.RegisterScene("StrtStart", () => Ship());
         Host.LoadScene("RmFur");
@@ -42,6 +43,8 @@ public class SaveTests
         Assert.Equal("Rm900_Lckd", loaded.RoomList[3].RoomCode);
         Assert.Equal("It030_JkYd_030_Gear", loaded.DroidItemCarrying[0].ItemCode);
         Assert.True(loaded.CraneStory.ItemIntake && !loaded.CraneStory.ItemFilter && loaded.CraneStory.ItemGear);
+        Assert.Equal(638712345678901234, loaded.CurMission.EndTime);
+        Assert.Equal(638712351678901234, loaded.CurMission.PlanetEndTime);
     }
 
     [Fact]

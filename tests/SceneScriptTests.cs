@@ -118,31 +118,33 @@ public class SceneScriptTests
         AudioSource audio = null;
         World.Room(build: () =>
         {
-            GameObject screen = Obj("TvScreen");
+            GameObject screen = Obj("TvScreen", null, 0, 1, -12);
             renderer = screen.AddComponent<MeshRenderer>();
             animator = screen.AddComponent<Animator>();
             director = screen.AddComponent<PlayableDirector>();
             audio = screen.AddComponent<AudioSource>();
+            audio.clip = new AudioClip { length = 100 };
             PlayAnimWhenVisible play = screen.AddComponent<PlayAnimWhenVisible>();
             play.UseTimeLine = play.UseAudioSource = true;
-            play.DelayInSecs = 1;
-            play.ResetInSecs = 2;
+            play.DelayInSecs = 1.5f;
+            play.ResetInSecs = 2.5f;
         });
-        Assert.False(animator.enabled || director.enabled || audio.enabled);
+        Assert.False(renderer.isVisible || animator.enabled || director.enabled || audio.isPlaying);
 
-        renderer.isVisible = true;
-        Host.Run(0.9f);
-        Assert.False(animator.enabled);
-        Host.Run(0.3f);
-        Assert.True(animator.enabled && director.enabled && director.playing && audio.enabled);
-        Host.Run(1);
+        World.TapAt(new Vector3(0, 0, -8));
+        while (!renderer.isVisible && Time.time < 20) Host.Step();
+        Host.Run(1.3f);
+        Assert.False(animator.enabled || audio.isPlaying);
+        Host.Run(0.4f);
+        Assert.True(animator.enabled && director.playing && audio.isPlaying);
+
+        World.TapAt(new Vector3(0, 0, 6));
+        while (renderer.isVisible && Time.time < 40) Host.Step();
         Assert.True(director.time > 0.5);
-
-        renderer.isVisible = false;
         Host.Step();
-        Assert.False(audio.enabled);
+        Assert.False(audio.isPlaying);
         Assert.True(animator.enabled);
-        Host.Run(2.2f);
+        Host.Run(2.7f);
         Assert.False(animator.enabled || director.enabled);
         Assert.True(director.time < 0.1);
     }
@@ -158,6 +160,7 @@ public class SceneScriptTests
             reward.clip = new AudioClip { length = 2 };
             progress = Obj("Progress", sounds).AddComponent<AudioSource>();
             progress.clip = new AudioClip { length = 1 };
+            reward.playOnAwake = progress.playOnAwake = false;
             PlayAudioOnStoryPoints play = sounds.AddComponent<PlayAudioOnStoryPoints>();
             play.RewardStoryPoints = new[] { 20 };
             play.ExcludeStoryPoints = new[] { 30 };
