@@ -37,9 +37,9 @@ public static class OpeningRoom
     }
 
     /// A walking character: NavMeshAgent, collider and a SPRITE child, at the scale the game uses.
-    public static GameObject Walker(string name, float scale, string tag = "Untagged")
+    public static GameObject Walker(string name, float scale)
     {
-        GameObject g = Obj(name, null, 0, 0, 0, tag);
+        GameObject g = Obj(name);
         g.transform.localScale = new Vector3(scale, scale, scale);
         g.AddComponent<UnityEngine.AI.NavMeshAgent>();
         BoxCollider collider = g.AddComponent<BoxCollider>();
@@ -99,6 +99,7 @@ public static class OpeningRoom
         });
         Event("It020_RmFr_Lamp_0", 1, e => e.ResultOfEvent.AddItem = "It020_RmFr_Lamp");
         Event("Door_StrtStart", 1);
+        foreach (string talk in new[] { "Talk", "It010_RmFr_Floppy", "It020_RmFr_Lamp", "It030_JkYd_010_Intake" }) Event("SE095_Droi_" + talk + "_0", 1);
         Host.RegisterScene(Scene, Build);
         Host.RegisterScene("StrtStart", Build);
     }
@@ -125,7 +126,7 @@ public static class OpeningRoom
         DroidInvWalk droidInvWalk = droid.AddComponent<DroidInvWalk>();
         droidInvWalk.Character = player;
         droidInvWalk.ItemCollectPoint = Obj("ItemCollectPoint", droid).transform;
-        droidInvWalk.DetailTouchSet = Tappable("SE095_Droi_Talk", 0, 0, "Item");
+        droidInvWalk.DetailTouchSet = Tappable("SE095_Droi_Talk", 0, 0, "Item_Msg");
         droidInvWalk.DetailTouchSet.transform.SetParent(droid.transform, false);
         droidInvWalk.DetailTouchSet.transform.localScale = new Vector3(0.125f, 0.125f, 0.125f);
         DroidStory droidStory = droid.AddComponent<DroidStory>();

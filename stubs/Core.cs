@@ -135,6 +135,7 @@ namespace UnityEngine
         public Transform root => parent_ == null ? this : parent_.root;
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
+        public void DetachChildren() { foreach (Transform child in children.ToList()) child.SetParent(null); }
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         internal IEnumerable<Transform> SelfAndDescendants(bool includeInactive = true) => new[] { this }.Concat(
             children.Where(c => includeInactive || c.go.activeSelf).SelectMany(c => c.SelfAndDescendants(includeInactive)));

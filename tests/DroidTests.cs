@@ -2,15 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static OpeningRoom;
+using static World;
 
 /// J8 droid companion, J9 droid with an NPC, J14 crane puzzle.
 public class DroidTests
 {
-    static StatQuo StatQuo => Object.FindObjectOfType<StatQuo>();
-    static GameObject Player => Object.FindObjectOfType<CharacterWalk>().gameObject;
     static DroidInvWalk Droid => Object.FindObjectOfType<DroidInvWalk>();
-    static string[] Carried => StatQuo.DroidItemCarrying.Select(d => d.ItemCode).ToArray();
-    static void TapAnywhere() { Host.Tap(new Vector2(960, 540)); Host.Run(0.3f); }
+    static string[] Carried => World.StatQuo.DroidItemCarrying.Select(d => d.ItemCode).ToArray();
 
     static void TalkToMel()
     {
@@ -35,7 +33,7 @@ public class DroidTests
         Assert.True(Droid.GrabItem);
         for (int i = 0; i < 4 * 30 && Droid.GrabItem; i++) Host.Step();
         Assert.False(Droid.GrabItem);
-        Assert.Equal(100, Droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
+        Assert.Equal(100, AnimNmbr(Droid.gameObject));
         Assert.Equal(new[] { "It010_RmFr_Floppy", "It030_JkYd_010_Intake" }, Carried);
         Assert.Equal(2, Droid.ItemCollectPoint.childCount);
         Assert.All(Object.FindObjectsOfType<ItemVariables>(), i => Assert.Equal(Droid.ItemCollectPoint, i.transform.parent));
@@ -47,19 +45,27 @@ public class DroidTests
     }
 
     [Fact]
-    public void AMinusItemMakesTheDroidWalkToTheNpcAndHandItOver()
+    public void AMinusItemMakesTheDroidWalkToTheNpcAndHandItOverAndStackTheRestFromTheBottom()
     {
-        World.Room(set: s => s.DroidItemCarrying.Add(new DroidCarringData("It030_JkYd_010_Intake")), register: () =>
-            Event("SE010_RmFr_Mel_5", 2, e => { e.QuestionPanel = 1; e.ResultOfYES.AddItem = "-It030_JkYd_010_Intake"; }));
+        string[] cargo = { "It010_RmFr_Floppy", "It040_RmFr_Torch", "It050_RmFr_Wrench" };
+        World.Room(set: s => s.DroidItemCarrying.AddRange(cargo.Select(c => new DroidCarringData(c))), register: () =>
+        {
+            ItemPrefab(cargo[1], "Torch");
+            ItemPrefab(cargo[2], "Wrench");
+            Event("SE010_RmFr_Mel_5", 2, e => { e.QuestionPanel = 1; e.ResultOfYES.AddItem = "-It010_RmFr_Floppy"; });
+        });
         Player.GetComponent<CharacterWalk>().CharacterLookSide = "Left";
         Host.Run(2);
         Assert.Equal(Player.transform.position.z - 1.2f, Droid.transform.position.z, 1);
 
         TalkToMel();
         Host.Run(0.5f);
-        Assert.Single(Carried);
+        Assert.Equal(3, Carried.Length);
         Host.Run(4);
-        Assert.Empty(Carried);
+        Assert.Equal(cargo.Skip(1), Carried);
+        Transform point = Droid.ItemCollectPoint;
+        Assert.Equal(new[] { 0f, 0.5f }, point.Cast<Transform>().Select(t => (float)System.Math.Round(t.position.y - point.position.y, 2)));
+        Assert.DoesNotContain(World.StatQuo.Inventory, i => i.ItemCode == cargo[0]);
         Assert.Equal("SE095_Droi_Talk", Droid.DetailTouchSet.name);
     }
 
@@ -74,10 +80,10 @@ public class DroidTests
             droid.transform.position = new Vector3(0, 0, -3);
             droid.AddComponent<DroidForNPC>().Character = npc;
         });
-        Assert.Equal(10, droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
+        Assert.Equal(10, AnimNmbr(droid));
         Host.Run(8);
         Assert.Equal(npc.transform.position.z - 1.2f, droid.transform.position.z, 1);
-        Assert.Equal(0, droid.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
+        Assert.Equal(0, AnimNmbr(droid));
 
         npc.transform.localScale = new Vector3(1, 1, -1);
         Host.Run(4);
@@ -130,7 +136,7 @@ public class DroidTests
         World.TapAt(whale.transform.position + new Vector3(0, 1, 0));
         Host.Run(24);
         Assert.Empty(Carried);
-        Assert.True(StatQuo.CraneStory.ItemIntake && !StatQuo.CraneStory.ItemFilter && StatQuo.CraneStory.ItemGear);
+        Assert.True(World.StatQuo.CraneStory.ItemIntake && !World.StatQuo.CraneStory.ItemFilter && World.StatQuo.CraneStory.ItemGear);
         Assert.Equal(Color.white, crane.ItemIntake.color);
         Assert.Equal(Color.black, crane.ItemFilter.color);
         Assert.False(crane.ItemCollectComplete());

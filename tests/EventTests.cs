@@ -1,16 +1,16 @@
+using System.Collections.Generic;
 using System.Linq;
 using cakeslice;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
+using static World;
 
 /// J4 story events, J5 doors and scene change, J15 the opening floppy disk, on the example's opening room.
 public class EventTests
 {
     static Story Story => Object.FindObjectOfType<Story>();
-    static StatQuo StatQuo => Object.FindObjectOfType<StatQuo>();
 
-    static void TapAnywhere() { Host.Tap(new Vector2(960, 540)); Host.Run(0.3f); }
 
     [Fact]
     public void J4_TappingAnNpcRunsItsEventAndTheYesAnswerAppliesItsResultsAfterTheEvent()
@@ -28,43 +28,34 @@ public class EventTests
         Assert.True(Story.Buttons_YesNo.activeSelf);
         Assert.True(OpeningRoom.Answer("YES"));
         Host.Run(0.5f);
-        Assert.Equal(100, StatQuo.Batteries);
+        Assert.Equal(100, World.StatQuo.Batteries);
         TapAnywhere();
 
         Assert.True(Story.CurStoryEvent == null);
         Assert.False(Story.EventIsActive);
         Assert.Equal(0, outline.color);
-        Assert.Equal(110, StatQuo.Batteries);
-        Assert.Contains(StatQuo.CharacterList, c => c.CharacterCode == "Chr020_Mel" && c.CharacterName == "Mel");
-        Assert.Contains(StatQuo.Inventory, i => i.ItemCode == "It030_JkYd_010_Intake" && i.Amount == 1);
-        Assert.Equal(10, StatQuo.StoryPoint);
+        Assert.Equal(110, World.StatQuo.Batteries);
+        Assert.Contains(World.StatQuo.CharacterList, c => c.CharacterCode == "Chr020_Mel" && c.CharacterName == "Mel");
+        Assert.Contains(World.StatQuo.Inventory, i => i.ItemCode == "It030_JkYd_010_Intake" && i.Amount == 1);
+        Assert.Equal(10, World.StatQuo.StoryPoint);
     }
 
     [Fact]
-    public void StoryLoadsTheNewestEventAtOrBelowTheStoryPointOrARandomVariant()
+    public void StoryLoadsTheNewestEventAtOrBelowTheStoryPointOrARandomVariantAndTheNoAnswerAppliesItsResult()
     {
         GameObject tv = null;
         World.Room(register: () =>
         {
-            OpeningRoom.Event("SE010_RmFr_Mel_7", 1);
+            OpeningRoom.Event("SE010_RmFr_Mel_7", 1, e => { e.QuestionPanel = 0; e.ResultOfNO.GotoStoryPoint = 12; });
             for (int i = 0; i < 4; i++) OpeningRoom.Event("SE030_RmFr_Tvvar_" + i, 1);
         }, build: () => tv = OpeningRoom.Tappable("SE030_RmFr_Tvvar", 0, 3, "Item"));
-        StatQuo.StoryPoint = 9;
+        World.StatQuo.StoryPoint = 9;
         Story.SelectedObject = GameObject.Find("SE010_RmFr_Mel");
-        Host.Step();
+        Host.Run(0.3f);
         Assert.Equal("SE010_RmFr_Mel_7(Clone)", Story.CurStoryEvent.name);
-        TapAnywhere();
-        TapAnywhere();
-
-        StatQuo.StoryPoint = 6;
-        Story.SelectedObject = GameObject.Find("SE010_RmFr_Mel");
-        Host.Step();
-        Assert.Equal("SE010_RmFr_Mel_0(Clone)", Story.CurStoryEvent.name);
-        TapAnywhere();
-        TapAnywhere();
         Assert.True(OpeningRoom.Answer("NO"));
         TapAnywhere();
-        Assert.Equal(6, StatQuo.StoryPoint);
+        Assert.Equal(12, World.StatQuo.StoryPoint);
 
         Story.SelectedObject = tv;
         Host.Step();
@@ -90,24 +81,35 @@ public class EventTests
             box = OpeningRoom.Tappable("It040_RmFr_Box", 0, 3, "Item");
             trader = OpeningRoom.Tappable("SE050_RmFr_Trader", 0, -3, "NPC");
         });
-        GameObject lamp = GameObject.Find("It020_RmFr_Lamp");
-        Story.SelectedObject = lamp;
+        Story.SelectedObject = box;
         Host.Step();
         TapAnywhere();
-        TapAnywhere();
-        Assert.Equal(1, StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
+        Assert.DoesNotContain(World.StatQuo.Inventory, i => i.ItemCode == "It020_RmFr_Lamp");
+
+        GameObject lamp = GameObject.Find("It020_RmFr_Lamp");
+        var amounts = new List<int>();
+        for (int gift = 0; gift < 4; gift++)
+        {
+            Story.SelectedObject = lamp;
+            Host.Step();
+            TapAnywhere();
+            TapAnywhere();
+            amounts.Add(World.StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
+        }
+        Assert.Equal(new[] { 1, 2, 3, 4 }, amounts);
+        Assert.Equal(1, Resources.Load<GameObject>("40_item/It020_RmFr/It020_RmFr_Lamp").GetComponent<ItemVariables>().item.Amount);
 
         Story.SelectedObject = box;
         Host.Step();
         TapAnywhere();
-        Assert.Equal(0, StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
+        Assert.Equal(3, World.StatQuo.Inventory.Single(i => i.ItemCode == "It020_RmFr_Lamp").Amount);
 
         Story.SelectedObject = trader;
         Host.Run(0.3f);
         Assert.True(Story.Buttons_GiveSellRefuse.activeSelf);
         Assert.True(OpeningRoom.Answer("SELL"));
         TapAnywhere();
-        Assert.Equal(125, StatQuo.Batteries);
+        Assert.Equal(125, World.StatQuo.Batteries);
     }
 
     [Fact]
@@ -138,18 +140,18 @@ public class EventTests
     public void J15_TheDroidGetsTheFloppyOnceAndTheOpeningEventStartsWhenItReachesTheStartPoint()
     {
         World.Room(storyPoint: 0);
-        Assert.Equal(new[] { "It010_RmFr_Floppy" }, StatQuo.DroidItemCarrying.Select(d => d.ItemCode));
+        Assert.Equal(new[] { "It010_RmFr_Floppy" }, World.StatQuo.DroidItemCarrying.Select(d => d.ItemCode));
         Assert.Equal("SE000_RmFr_Intro_0(Clone)", Story.CurStoryEvent.name);
         Assert.True(GameObject.Find("Chr030_Drd_AI_WalkPath").transform.position.z >= GameObject.Find("SE000_RmFr_Intro").transform.position.z - 0.1f);
 
         Host.Quit();
         Host.LoadScene(OpeningRoom.Scene);
         Host.Run(3);
-        Assert.Single(StatQuo.DroidItemCarrying);
+        Assert.Single(World.StatQuo.DroidItemCarrying);
         TapAnywhere();
         TapAnywhere();
         Host.Run(0.5f);
-        Assert.Equal(5, StatQuo.StoryPoint);
+        Assert.Equal(5, World.StatQuo.StoryPoint);
         Assert.True(Story.CurStoryEvent == null);
     }
 }

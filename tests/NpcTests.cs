@@ -1,12 +1,11 @@
 using UnityEngine;
 using Xunit;
 using static OpeningRoom;
+using static World;
 
 /// J10 NPC wandering, J11 NPC looks at the player, J12 scripted NPC walk, J13 Gabe talking, on the opening room.
 public class NpcTests
 {
-    static int AnimNmbr(GameObject g) => g.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr");
-    static void TapAnywhere() { Host.Tap(new Vector2(960, 540)); Host.Run(0.3f); }
 
     static GameObject Npc(string name, float z)
     {
@@ -94,7 +93,7 @@ public class NpcTests
         });
         Assert.False(story.isCharacterOnStory());
 
-        Object.FindObjectOfType<StatQuo>().StoryPoint = 6;
+        World.StatQuo.StoryPoint = 6;
         Host.Run(1);
         Assert.True(story.isCharacterOnStory());
         Assert.Equal(10, AnimNmbr(npc));

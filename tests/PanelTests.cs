@@ -65,12 +65,16 @@ public class PanelTests
     }
 
     [Fact]
-    public void LoadPanelsLaysOutEachPanelWithItsArtTextsAndStencils()
+    public void LoadPanelsLaysOutEachPanelWithItsArtTextsAndStencilsAndMovesItToItsGoal()
     {
         LoadPanels loadPanels = null;
-        Page(() => loadPanels = Loader(false));
+        Page(() =>
+        {
+            loadPanels = Loader(false);
+            loadPanels.PanelLog.GetComponent<PanelLog>().panelList.Add(Log()[0]);
+        });
         Host.Step();
-        Assert.Equal(2, content.childCount);
+        Assert.Equal(3, content.childCount);
         Transform first = content.GetChild(0);
         Assert.Equal("Ev030_Dial_01(Clone)", first.name);
         Assert.NotNull(first.Find("ALL/Rotate/BG/Bg040_Plnt_01_Ext(Clone)"));
@@ -83,6 +87,8 @@ public class PanelTests
         Assert.Equal(2, content.GetChild(1).Find("ALL/StencilPlane").GetComponent<Renderer>().material.GetFloat("_Stencil"));
         Assert.True(content.sizeDelta.y > 0 && content.sizeDelta.x == 1080);
         Assert.Equal(1080 * 0.5f, loadPanels.PositionGoalArray[0].x, 1);
+        Host.Run(2);
+        for (int i = 0; i < 3; i++) Assert.Equal(loadPanels.PositionGoalArray[i].y, loadPanels.PanelArray[i].transform.localPosition.y, 0);
     }
 
     [Fact]

@@ -1,11 +1,11 @@
 using UnityEngine;
 using Xunit;
 using static OpeningRoom;
+using static World;
 
 /// J16 auto path, J17 junkyard in and out, J19 auto talk, J20 camera follow, on the opening room.
 public class PathTests
 {
-    static GameObject Player => Object.FindObjectOfType<CharacterWalk>().gameObject;
     static Gesture_system Gesture => Object.FindObjectOfType<Gesture_system>();
 
     static GameObject Area(string name, float z, float size = 1)
@@ -37,16 +37,21 @@ public class PathTests
     {
         World.Room(build: () =>
         {
+            GameObject.Find("SceneChanger").GetComponent<SceneChanger>().MinimumSecs = 60;
             AutoPathSystem path = Obj("AutoPath").AddComponent<AutoPathSystem>();
             path.TouchOnDoor = true;
-            path.TargetOrder = new[] { Area("T0", -2), Area("T1", -5) };
+            path.TargetOrder = new[] { Area("T0", 10, 4), Area("T1", 6), Area("T2", 3) };
         });
-        World.TapAt(new Vector3(0, 0, -2));
-        Host.Run(2.5f);
+        World.TapAt(new Vector3(0, 0, 10));
+        Host.Run(12);
+        Assert.Equal(10, Player.transform.position.z, 1);
         Assert.False(Gesture.AutoPath);
-        Object.FindObjectOfType<Story>().TouchOnDoor = true;
-        Host.Run(4);
-        Assert.Equal(-5, Player.transform.position.z, 1);
+        World.TapAt(GameObject.Find("Door_StrtStart").transform.position + new Vector3(0, 1, 0));
+        Host.Run(3);
+        Assert.True(Gesture.AutoPath);
+        Host.Run(10);
+        Assert.Equal(3, Player.transform.position.z, 1);
+        Assert.False(Gesture.AutoPath);
     }
 
     [Fact]

@@ -31,11 +31,11 @@ public class SaveTests
         Host.RegisterScene("StrtStart", () => Ship());
         Host.LoadScene("RmFur");
         Host.Step();
-        Assert.Equal(750, Object.FindObjectOfType<StatQuo>().RoomCurPrice);
+        Assert.Equal(750, World.StatQuo.RoomCurPrice);
         Host.Quit();
 
         Host.LoadScene("StrtStart");
-        StatQuo loaded = Object.FindObjectOfType<StatQuo>();
+        StatQuo loaded = World.StatQuo;
         Assert.Equal(7, loaded.StoryPoint);
         Assert.Equal(3, loaded.Batteries);
         Assert.Equal(2, loaded.Inventory[0].Amount);
@@ -53,7 +53,7 @@ public class SaveTests
         World.Reset();
         Host.RegisterScene("RmFur", () => Ship(s => s.StoryPoint = 4));
         Host.LoadScene("RmFur");
-        StatQuo statQuo = Object.FindObjectOfType<StatQuo>();
+        StatQuo statQuo = World.StatQuo;
         Host.Pause(true);
         statQuo.StoryPoint = 9;
         Host.Pause(false);
@@ -63,22 +63,23 @@ public class SaveTests
     [Fact]
     public void ResetAllAndResetPlayerPrefsClearThePrefsAndWriteTheDefaults()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "bathyscaph-" + System.Guid.NewGuid());
-        Directory.CreateDirectory(Path.Combine(dir, "Assets", "Resources"));
-        World.Reset(dir);
-        string file = Path.Combine(dir, "Assets", "Resources", "defaultSettings.txt");
-        PlayerPrefs.SetString("MySettings", "{\"StoryPoint\":9}");
-        Host.RegisterScene("Reset", () => Ship(s => { s.DoResetAll = true; s.StoryPoint = 2; }));
-        Host.LoadScene("Reset");
-        Assert.Equal("", PlayerPrefs.GetString("MySettings"));
-        Assert.Equal(2, JsonUtility.FromJson<SaveGame>(File.ReadAllText(file)).StoryPoint);
+        World.InNewProject(dir =>
+        {
+            World.Reset(dir);
+            string file = Path.Combine(dir, "Assets", "Resources", "defaultSettings.txt");
+            PlayerPrefs.SetString("MySettings", "{\"StoryPoint\":9}");
+            Host.RegisterScene("Reset", () => Ship(s => { s.DoResetAll = true; s.StoryPoint = 2; }));
+            Host.LoadScene("Reset");
+            Assert.Equal("", PlayerPrefs.GetString("MySettings"));
+            Assert.Equal(2, JsonUtility.FromJson<SaveGame>(File.ReadAllText(file)).StoryPoint);
 
-        PlayerPrefs.SetString("MySettings", "{\"StoryPoint\":9}");
-        Host.RegisterScene("Prefs", () => { Ship(s => s.StoryPoint = 3); World.Add<ResetPlayerPrefs>("Reset"); });
-        Host.LoadScene("Prefs");
-        Host.Step();
-        Assert.Equal("", PlayerPrefs.GetString("MySettings"));
-        Assert.Equal(9, JsonUtility.FromJson<SaveGame>(File.ReadAllText(file)).StoryPoint);
+            PlayerPrefs.SetString("MySettings", "{\"StoryPoint\":9}");
+            Host.RegisterScene("Prefs", () => { Ship(s => s.StoryPoint = 3); World.Add<ResetPlayerPrefs>("Reset"); });
+            Host.LoadScene("Prefs");
+            Host.Step();
+            Assert.Equal("", PlayerPrefs.GetString("MySettings"));
+            Assert.Equal(9, JsonUtility.FromJson<SaveGame>(File.ReadAllText(file)).StoryPoint);
+        });
     }
 
     [Fact]
@@ -87,7 +88,7 @@ public class SaveTests
         World.Reset();
         Host.RegisterScene("RmFur", () => Ship());
         Host.LoadScene("RmFur");
-        StatQuo statQuo = Object.FindObjectOfType<StatQuo>();
+        StatQuo statQuo = World.StatQuo;
         ItemVariables floppy = World.Add<ItemVariables>("It010_RmFr_Floppy");
         floppy.item = new Item("It010_RmFr_Floppy", "Floppy", "", 5, 1);
         statQuo.InventoryAddItem(floppy, 2);
@@ -117,13 +118,13 @@ public class SaveTests
         storyPointPanel.StoryPointInput.text = "12";
         storyPointPanel.OKBTN.onClick.Invoke();
         storyPointPanel.OKBTN.onClick.Invoke();
-        Assert.Equal(12, Object.FindObjectOfType<StatQuo>().StoryPoint);
+        Assert.Equal(12, World.StatQuo.StoryPoint);
 
         storyPointPanel.ResetBTN.onClick.Invoke();
         Host.Step();
         Host.Step();
         Assert.NotSame(storyPointPanel, Object.FindObjectOfType<StoryPointPanel>());
-        StatQuo reloaded = Object.FindObjectOfType<StatQuo>();
+        StatQuo reloaded = World.StatQuo;
         Assert.Equal(0, reloaded.StoryPoint);
         Assert.Equal("St010_Whal", reloaded.Ship);
         Assert.Contains(reloaded.RoomList, r => r.RoomCode == "Rm050_Carg");

@@ -165,7 +165,7 @@ public class SceneScriptTests
             play.RewardStoryPoints = new[] { 20 };
             play.ExcludeStoryPoints = new[] { 30 };
         });
-        StatQuo statQuo = Object.FindObjectOfType<StatQuo>();
+        StatQuo statQuo = World.StatQuo;
         Assert.False(reward.isPlaying || progress.isPlaying);
 
         statQuo.StoryPoint = 20;

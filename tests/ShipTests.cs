@@ -9,7 +9,6 @@ using static OpeningRoom;
 /// J3 ship set and J7 crew walk: SetAll builds the ship from StatQuo with placeholder prefabs.
 public class ShipTests
 {
-    static StatQuo StatQuo => Object.FindObjectOfType<StatQuo>();
     static SetAll SetAll => Object.FindObjectOfType<SetAll>();
 
     static void Prefabs()
@@ -89,15 +88,15 @@ public class ShipTests
         Assert.Equal("<b>500</b>", Location(2).GetComponentInChildren<Text>().text);
         Assert.Single(SetAll.CharacterObjects);
 
-        StatQuo.RoomList[2].RoomCode = "Rm060_Engn";
-        StatQuo.CharacterList.Add(new Character("Chr020_Mel", "Mel", "Room_Location_2", Vector3.zero));
-        StatQuo.SetRefresh = true;
+        World.StatQuo.RoomList[2].RoomCode = "Rm060_Engn";
+        World.StatQuo.CharacterList.Add(new Character("Chr020_Mel", "Mel", "Room_Location_2", Vector3.zero));
+        World.StatQuo.SetRefresh = true;
         Host.Step();
         Host.Step();
         Assert.Equal("Rm060_Engn(Clone)", Location(2).GetChild(0).name);
         Assert.Equal("<b>750</b>", Location(3).GetComponentInChildren<Text>().text);
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Character").Length);
-        Assert.False(StatQuo.SetRefresh);
+        Assert.False(World.StatQuo.SetRefresh);
     }
 
     [Fact]
@@ -106,14 +105,14 @@ public class ShipTests
         Ship();
         Transform ship = SetAll.transform.Find("ST/St010_Whal(Clone)/St010_Whal");
         Assert.False(ship.Find("EXHAUST").gameObject.activeSelf);
-        StatQuo.Travelling = true;
+        World.StatQuo.Travelling = true;
         Host.Step();
         Assert.True(ship.Find("EXHAUST").gameObject.activeSelf);
         Assert.True(ship.GetComponent<Animator>().GetBool("IsMoving"));
 
-        StatQuo.Travelling = false;
-        StatQuo.OnPlanet = true;
-        StatQuo.CurMission.EndTime = System.DateTime.Now.Ticks - 1;
+        World.StatQuo.Travelling = false;
+        World.StatQuo.OnPlanet = true;
+        World.StatQuo.CurMission.EndTime = System.DateTime.Now.Ticks - 1;
         Host.Step();
         Assert.True(ship.Find("MESH/ShipExtPlanet").gameObject.activeSelf);
         Assert.False(ship.Find("MESH/ShipExtSpace").gameObject.activeSelf);
@@ -123,14 +122,15 @@ public class ShipTests
     [Fact]
     public void GenerateDefaultSettingsWritesTheDefaultsFile()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "bathyscaph-" + System.Guid.NewGuid());
-        Directory.CreateDirectory(Path.Combine(dir, "Assets", "Resources"));
-        Ship(dir);
-        StatQuo.StoryPoint = 33;
-        StatQuo.GenerateDefaultSettings = true;
-        Host.Step();
-        Assert.False(StatQuo.GenerateDefaultSettings);
-        Assert.Contains("\"StoryPoint\":33", File.ReadAllText(Path.Combine(dir, "Assets", "Resources", "defaultSettings.txt")));
+        World.InNewProject(dir =>
+        {
+            Ship(dir);
+            World.StatQuo.StoryPoint = 33;
+            World.StatQuo.GenerateDefaultSettings = true;
+            Host.Step();
+            Assert.False(World.StatQuo.GenerateDefaultSettings);
+            Assert.Contains("\"StoryPoint\":33", File.ReadAllText(Path.Combine(dir, "Assets", "Resources", "defaultSettings.txt")));
+        });
     }
 
     [Fact]
@@ -141,9 +141,9 @@ public class ShipTests
         Assert.Equal(Location(0).position + new Vector3(1, 0, -5), crew.transform.position);
         Host.Tap(ScreenPoint(new Vector3(0, 0, -2)));
         Host.Run(0.2f);
-        Assert.Equal(10, crew.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
+        Assert.Equal(10, World.AnimNmbr(crew));
         Host.Run(2);
         Assert.Equal(-2, crew.transform.position.z, 1);
-        Assert.Equal(0, crew.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr"));
+        Assert.Equal(0, World.AnimNmbr(crew));
     }
 }

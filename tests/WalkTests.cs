@@ -1,11 +1,10 @@
 using UnityEngine;
 using Xunit;
+using static World;
 
 /// J6 player walking and selecting, J18 scene entry walk, on the example's opening room.
 public class WalkTests
 {
-    static GameObject Player => Object.FindObjectOfType<CharacterWalk>().gameObject;
-    static int AnimNmbr(GameObject g) => g.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr");
 
     [Fact]
     public void J6_ATapOnTheFloorWalksThePlayerThereAndATapOnTheNpcSelectsIt()

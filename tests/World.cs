@@ -49,4 +49,18 @@ static class World
     }
 
     public static void TapAt(Vector3 world) => Host.Tap(OpeningRoom.ScreenPoint(world));
+    public static void TapAnywhere() { Host.Tap(new Vector2(960, 540)); Host.Run(0.3f); }
+
+    public static StatQuo StatQuo => UnityEngine.Object.FindObjectOfType<StatQuo>();
+    public static GameObject Player => UnityEngine.Object.FindObjectOfType<CharacterWalk>().gameObject;
+    public static int AnimNmbr(GameObject g) => g.transform.Find("SPRITE").GetComponent<Animator>().GetInteger("AnimNmbr");
+
+    /// Runs a test in a new Unity project folder with Assets/Resources, removed when the test ends.
+    public static void InNewProject(Action<string> test)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "bathyscaph-" + Guid.NewGuid());
+        Directory.CreateDirectory(Path.Combine(dir, "Assets", "Resources"));
+        try { test(dir); }
+        finally { Directory.SetCurrentDirectory(Src); Directory.Delete(dir, true); }
+    }
 }

@@ -39,11 +39,6 @@ public class Gesture_system : MonoBehaviour
         {
             TouchStart = Input.mousePosition;
             DragStatus = false;
-            RaycastHit hit;
-            if (RaycastTouch(out hit))
-            {
-                FirstTouchObj = hit.collider.gameObject;
-            }
         }
 
         if (Input.GetMouseButton(0) && Vector3.Distance(Input.mousePosition, TouchStart) >= DragDistance)

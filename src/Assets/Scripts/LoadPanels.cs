@@ -141,7 +141,7 @@ public class LoadPanels : MonoBehaviour {
 
 		else {
 
-			for (int Nmbr = 0; Nmbr < PanelArray.Length && Nmbr < SeqTimeCount * 1f / PanelDelay; Nmbr++) {
+			for (int Nmbr = 0; Nmbr < panelLog.panelList.Count && (Nmbr < SeqTimeCount * 1f / PanelDelay || !IsSequenceInGame); Nmbr++) {
 			
 				PnlNmbr = Nmbr;
 

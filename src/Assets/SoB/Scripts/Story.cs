@@ -146,7 +146,7 @@ public class Story : MonoBehaviour {
 				StoryEventToLoad = SelectedObject.name;
 				LoadStoryEvent(StoryEventToLoad);
 				EventIsActive = true;
-				TouchOnDoor = false;
+				TouchOnDoor = SelectedObject.name.Contains("Door");
 
 
 			}
@@ -155,7 +155,7 @@ public class Story : MonoBehaviour {
 				StoryEventToLoad = SelectedObject.name;
 				LoadStoryEvent(StoryEventToLoad);
 				EventIsActive = true;
-				TouchOnDoor = false;
+				TouchOnDoor = SelectedObject.name.Contains("Door");
 			}
 			StoryEventToLoad = null;
 
@@ -637,9 +637,9 @@ public class Story : MonoBehaviour {
 
 					FoundItem = false;
 				}
-				else
+				else if(!RemoveItem)
 				{
-					statQuo.Inventory.Add(_Item);
+					statQuo.InventoryAddItem(items, _Item.Amount);
 				}
 
 			}

@@ -473,6 +473,7 @@ public class DroidInvWalk : MonoBehaviour
             print(child.name);
             Destroy(child.gameObject);
         }
+        ItemCollectPoint.DetachChildren();
 
         List<DroidCarringData> Data = FindObjectOfType<StatQuo>().DroidItemCarrying;
         foreach (DroidCarringData data in Data)
