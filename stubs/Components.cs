@@ -104,15 +104,10 @@ namespace UnityEngine
             float[] from = { -halfWidth, -orthographicSize, 0.3f }, to = { halfWidth, orthographicSize, 1000 };
             for (int a = 0; a < 3; a++)
             {
-                float min = float.MaxValue, max = float.MinValue;
-                for (int i = 0; i < 8; i++)
-                {
-                    Vector3 corner = b.center + Vector3.Scale(b.extents, new Vector3(i % 2 * 2 - 1, i / 2 % 2 * 2 - 1, i / 4 * 2 - 1));
-                    float d = Vector3.Dot(corner - transform.position, axes[a]);
-                    min = Math.Min(min, d);
-                    max = Math.Max(max, d);
-                }
-                if (max < from[a] || min > to[a]) return false;
+                Vector3 axis = axes[a], e = b.extents;
+                float d = Vector3.Dot(b.center - transform.position, axis);
+                float reach = Math.Abs(e.x * axis.x) + Math.Abs(e.y * axis.y) + Math.Abs(e.z * axis.z);
+                if (d + reach < from[a] || d - reach > to[a]) return false;
             }
             return true;
         }

@@ -121,7 +121,7 @@ namespace UnityEngine
             Host.loading = true;
             try { build(); } finally { Host.loading = false; }
             foreach (MonoBehaviour m in Behaviours()) Awake(m);
-            foreach (GameObject g in Objects()) Sync(g);
+            foreach (GameObject g in Objects().Where(g => g.transform.parent == null)) Sync(g);
         }
 
         internal static void Frame(float dt)

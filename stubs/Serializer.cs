@@ -134,7 +134,6 @@ namespace UnityEngine
             if (t == typeof(string)) return e.ValueKind == JsonValueKind.String ? e.GetString() : e.ToString();
             if (t == typeof(bool)) return e.ValueKind == JsonValueKind.True;
             if (t.IsEnum) return Enum.ToObject(t, e.GetInt64());
-            if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(e.GetDouble(), t);
             if (t.IsPrimitive) return Convert.ChangeType(e.TryGetInt64(out long whole) ? (object)whole : e.GetDouble(), t);
             if (typeof(Object).IsAssignableFrom(t)) return null;
             if (t.IsArray || IsList(t))
