@@ -119,6 +119,7 @@ public class CarController : MonoBehaviour
 
     void StopWithNewLogic()
     {
+        bool anyInFront = false;
         foreach (GameObject Character in Characters)
         {
             Vector3 dirToTarget = Character.transform.position - this.transform.position;
@@ -140,13 +141,14 @@ public class CarController : MonoBehaviour
                     StartCoroutine(StepSpeedDown());
                 }
 
-                this.StopCar = true;
+                this.StopCar = anyInFront = true;
                 TimeCheck = WaitTime;
             }
-            else
-            {
-                this.StopCar = false;
-            }
+        }
+
+        if (!anyInFront)
+        {
+            this.StopCar = false;
         }
 
         if (!StopCar)
