@@ -81,7 +81,7 @@ public class PlayAnimWhenVisible : MonoBehaviour
         //end of reset timeline
 
         //delay execution of animation
-        if (renderer[0].isVisible == true && animator.enabled == false)
+        if (renderer[0].isVisible == true && (animator != null ? animator.enabled == false : t <= DelayInSecs))
         {
             t += Time.deltaTime;
             if (t > DelayInSecs)
@@ -105,7 +105,7 @@ public class PlayAnimWhenVisible : MonoBehaviour
 
         }
 
-        if (renderer[0].isVisible == false && animator.enabled == true)
+        if (renderer[0].isVisible == false && (animator != null ? animator.enabled == true : t > DelayInSecs))
         {
             if (audioSource != null)
             {
