@@ -14,7 +14,7 @@ public class LoadPanels : MonoBehaviour {
 	private float SeqTime;
 	private float SeqTimeCount;
 	private float DestroyTime;
-	private float PanSpeed;
+	private float PanSpeed = 0.05f;
 
 	private bool Cleanup; //internal
 
@@ -90,8 +90,8 @@ public class LoadPanels : MonoBehaviour {
 	
 		panelLog = this.PanelLog.GetComponent<PanelLog>();
 
-		PanelArray =new GameObject[10];
-		PositionGoalArray = new Vector3[10];
+		PanelArray =new GameObject[panelLog.panelList.Count];
+		PositionGoalArray = new Vector3[panelLog.panelList.Count];
 
 		if (IsSequenceInGame == true) {
 			SeqTimeCount = 0f;

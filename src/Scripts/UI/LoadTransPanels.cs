@@ -79,7 +79,7 @@ public class LoadTransPanels : MonoBehaviour
 
 		panelLog = this.PanelLog.GetComponent<PanelLog>();
 		PanelArray = new GameObject[10];                //initialy 10 panels could be filled initialy
-		PositionGoalArray = new Vector3[10];
+		PositionGoalArray = new Vector3[panelLog.panelList.Count];
 
 		SeqTimeCount = 0;
 
