@@ -103,24 +103,46 @@ public class PanelTests
         Assert.Equal(-9000, second.transform.localPosition.y);
         Host.Run(1);
         Assert.True(second.transform.localPosition.y > -9000);
-        Host.Run(2.5f);
+        float goal = loadPanels.PositionGoalArray[1].y;
+        Host.Run(0.5f);
+        Assert.True(loadPanels.PositionGoalArray[1].y > goal + 20); // the page pans up while the sequence runs
+        Host.Run(2);
         Assert.False(sequenceMain.activeSelf);
         Assert.True(first == null && second == null);
         Assert.Null(content.Find("Ev005_PlaneBlack(Clone)"));
+    }
+
+    static LoadTransPanels TransLoader()
+    {
+        LoadTransPanels trans = sequenceMain.AddComponent<LoadTransPanels>();
+        trans.PanelLog = GameObject.Find("PanelLog");
+        trans.ParentContent = content.gameObject;
+        trans.Camera = barCamera;
+        trans.SequenceMain = sequenceMain;
+        return trans;
+    }
+
+    [Fact]
+    public void BothLoadersLayOutEveryPanelOfALogOfMoreThanTen()
+    {
+        LoadPanels loadPanels = null;
+        LoadTransPanels trans = null;
+        Page(() =>
+        {
+            for (int i = 0; i < 9; i++) GameObject.Find("PanelLog").GetComponent<PanelLog>().panelList.Add(Log()[i % 2]);
+            loadPanels = Loader(false);
+            trans = TransLoader();
+        });
+        Host.Step();
+        Assert.Equal(11, loadPanels.PanelArray.Length);
+        Assert.True(loadPanels.PanelArray[10] != null && trans.PanelArray[10] != null);
     }
 
     [Fact]
     public void J23_TheTransitionFadesTheBlackPlaneInDropsThePanelsThenClearsIt()
     {
         LoadTransPanels trans = null;
-        Page(() =>
-        {
-            trans = sequenceMain.AddComponent<LoadTransPanels>();
-            trans.PanelLog = GameObject.Find("PanelLog");
-            trans.ParentContent = content.gameObject;
-            trans.Camera = barCamera;
-            trans.SequenceMain = sequenceMain;
-        });
+        Page(() => trans = TransLoader());
         Host.Run(1);
         Renderer plane = content.Find("Ev005_PlaneBG(Clone)").GetComponent<Renderer>();
         Assert.True(plane.material.color.a > 0.9f);

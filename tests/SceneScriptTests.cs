@@ -21,6 +21,7 @@ public class SceneScriptTests
         }, build: () =>
         {
             walker = Obj("Pedestrian", null, 0, 0, 0, "Character");
+            Obj("Bystander", null, 10, 0, 0, "Character");
             CarOnStreet street = Obj("CarOnStreet").AddComponent<CarOnStreet>();
             street.CarPrefab = carPrefab;
             street.RespawnPoint = Obj("RespawnPoint", null, 0, 0, 20);
@@ -33,7 +34,7 @@ public class SceneScriptTests
 
         Host.Run(12);
         float stoppedAt = car.transform.position.z;
-        Assert.InRange(stoppedAt, 1, 15);
+        Assert.InRange(stoppedAt, 1, 8); // one slow-down from 15 m, however many characters stand off the road
         Assert.True(car.CurSpeed < 0.01f);
 
         walker.transform.position = new Vector3(10, 0, 0);
@@ -114,7 +115,7 @@ public class SceneScriptTests
     {
         Renderer renderer = null;
         Animator animator = null;
-        PlayableDirector director = null;
+        PlayableDirector director = null, poster = null;
         AudioSource audio = null;
         World.Room(build: () =>
         {
@@ -128,6 +129,13 @@ public class SceneScriptTests
             play.UseTimeLine = play.UseAudioSource = true;
             play.DelayInSecs = 1.5f;
             play.ResetInSecs = 2.5f;
+            GameObject posterObject = Obj("Poster", null, 1, 1, -12); // a timeline and no Animator
+            posterObject.AddComponent<MeshRenderer>();
+            poster = posterObject.AddComponent<PlayableDirector>();
+            PlayAnimWhenVisible playPoster = posterObject.AddComponent<PlayAnimWhenVisible>();
+            playPoster.UseTimeLine = true;
+            playPoster.DelayInSecs = 1.5f;
+            playPoster.ResetInSecs = 2.5f;
         });
         Assert.False(renderer.isVisible || animator.enabled || director.enabled || audio.isPlaying);
 
@@ -136,7 +144,7 @@ public class SceneScriptTests
         Host.Run(1.3f);
         Assert.False(animator.enabled || audio.isPlaying);
         Host.Run(0.4f);
-        Assert.True(animator.enabled && director.playing && audio.isPlaying);
+        Assert.True(animator.enabled && director.playing && audio.isPlaying && poster.playing);
 
         World.TapAt(new Vector3(0, 0, 6));
         while (renderer.isVisible && Time.time < 40) Host.Step();
@@ -145,8 +153,8 @@ public class SceneScriptTests
         Assert.False(audio.isPlaying);
         Assert.True(animator.enabled);
         Host.Run(2.7f);
-        Assert.False(animator.enabled || director.enabled);
-        Assert.True(director.time < 0.1);
+        Assert.False(animator.enabled || director.enabled || poster.enabled);
+        Assert.True(director.time < 0.1 && poster.time < 0.1);
     }
 
     [Fact]
