@@ -103,7 +103,7 @@ public class FollowCharacterCamera : MonoBehaviour
     }
     void MoveToCharacterAlways()
     {
-        float rat = (float)Screen.width / (float)Screen.height;
+        float rat = (float)Screen.width / Screen.height;
         float boundaryXY = 0;
         float speed_Boundary = BoundarySpeed / 5000;
         if (DelayOnStart)

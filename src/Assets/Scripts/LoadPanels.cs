@@ -192,7 +192,7 @@ public class LoadPanels : MonoBehaviour {
 			//EV
 		var panelPrefab = (GameObject)Resources.Load ("10_event/" + panel.EV.Substring(0,10)+"/"+panel.EV);
 		if (panelPrefab != null) {
-			EV = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+			EV = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 		} else {
 			Debug.Log("MISSING EVENT!");
 			EV = null;
@@ -200,18 +200,18 @@ public class LoadPanels : MonoBehaviour {
 			//BG
 		panelPrefab = (GameObject)Resources.Load ("20_bg/" + panel.BG.Substring(0,10)+"/"+panel.BG);
 		if (panelPrefab != null) {
-			BG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+			BG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 		}
 			//FG
 		panelPrefab = (GameObject)Resources.Load ("30_fg/"+panel.FG);
 			panelPrefab = (GameObject)Resources.Load ("30_fg/" + panel.FG.Substring(0,10)+"/"+panel.FG);
 		if (panelPrefab != null) {
-			FG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+			FG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 		}
 			//ITEM
 		panelPrefab = (GameObject)Resources.Load ("40_item/" + panel.IT.Substring(0,10)+"/"+panel.IT);
 		if (panelPrefab != null) {
-			IT = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+			IT = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 		}
 	}
 
@@ -357,13 +357,13 @@ public class LoadPanels : MonoBehaviour {
 	void SetStencilAndTextOnDescendants (int Nmbr, Transform parent) {
 		
 		foreach (Transform descendant in parent) {
-			rend = descendant.GetComponent<Renderer>() as Renderer;
+			rend = descendant.GetComponent<Renderer>();
 			if(rend != null) {
-				rend.material.SetFloat ("_Stencil", (float)Nmbr);
+				rend.material.SetFloat ("_Stencil", Nmbr);
 			}
 			SetStencilAndTextOnDescendants(Nmbr, descendant);
 			if (descendant.name.Contains ("Text")) { //for further sorting.
-				Text text = descendant.GetComponent<Text> () as Text;
+				Text text = descendant.GetComponent<Text> ();
 				if (text != null) {
 					descendant.transform.localScale = new Vector3(descendant.transform.localScale.x * PanelFlip, descendant.transform.localScale.y, descendant.transform.localScale.z);
 					if (!text.material.name.Contains ("NoStencil")) {
@@ -387,7 +387,7 @@ public class LoadPanels : MonoBehaviour {
 	}
 
 	void SetScaleOffsetBasedOnScreen(){
-		float ScreenRatio = ((float)Screen.width / (float)Screen.height); //sets the scale of the layout to hit the exact right proportion for the edges, for my game proto this precisely wants to be 16/9
+		float ScreenRatio = ((float)Screen.width / Screen.height); //sets the scale of the layout to hit the exact right proportion for the edges, for my game proto this precisely wants to be 16/9
 		float TheChosenRatio = 9f / 16f;
 		ScaleOffset = ScaleStart * (ScreenRatio / TheChosenRatio);
 	}
@@ -409,7 +409,7 @@ public class LoadPanels : MonoBehaviour {
 		if (BlackBG == null) {
 			var panelPrefab = (GameObject)Resources.Load ("10_event/Ev005_Various/Ev005_PlaneBlack");
 			if (panelPrefab != null) {
-				BlackBG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity) as GameObject;
+				BlackBG = Instantiate (panelPrefab, new Vector3 (0f, 0f, 0f), Quaternion.identity);
 				BlackBG.transform.parent = ParentContent.transform;
 				BlackBG.transform.localEulerAngles = new Vector3 (0, 180f, 0); //for use with a culling camera
 				Vector3 Initial = BlackBG.transform.localScale;

@@ -229,7 +229,7 @@ public class Story : MonoBehaviour {
 
 		if (ObjectToLoad != null)
 		{
-			CurStoryEvent = (GameObject)Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+			CurStoryEvent = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 		}
 
 		//grab script from that instantiated object, so we can use those parameters
@@ -307,7 +307,7 @@ public class Story : MonoBehaviour {
 			if(ObjectToLoad != null)
 			{
 
-				Current_Panel = (GameObject)Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+				Current_Panel = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 
 				ParentAndZero(Current_Panel, LoadProp);
 
@@ -346,7 +346,7 @@ public class Story : MonoBehaviour {
 					//Load the thumb (prop image?)
 
 					GameObject Current_Prop = null;
-					Current_Prop = (GameObject)Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+					Current_Prop = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 
 
 					ParentAndZero(Current_Prop, LoadProp);

@@ -443,7 +443,7 @@ public class DroidInvWalk : MonoBehaviour
 
     public void AddItemToDroid(string itemV, bool SaveToStatQuo = true)
     {
-        if (!itemV.ToString().Equals(null) && !itemV.ToString().Equals(""))
+        if (!itemV.Equals(null) && !itemV.Equals(""))
         {
             Debug.Log("Droid Carry: " + itemV + " =>  Done.");
             if (SaveToStatQuo)
