@@ -96,8 +96,7 @@ public class SetAll : MonoBehaviour
     void UpdatingRooms()
     {
         CharacterWalkMechanism.Update_Room();
-        GameObject[] Chars;
-        Chars = GameObject.FindGameObjectsWithTag("Character");
+        GameObject[] Chars = GameObject.FindGameObjectsWithTag("Character");
         foreach (GameObject child in Chars)
         {
             
@@ -299,8 +298,7 @@ public class SetAll : MonoBehaviour
     {
         for (int i = 0; i < 13; i++)
         {
-            GameObject CargoItemLocation;
-            CargoItemLocation = CargoRoom.transform.Find("Rm050_Carg/ItemsLocations/Item_" + i).gameObject;
+            GameObject CargoItemLocation = CargoRoom.transform.Find("Rm050_Carg/ItemsLocations/Item_" + i).gameObject;
             List<GameObject> allChildren = new List<GameObject>();
             foreach (Transform child in CargoItemLocation.transform) 
             {
@@ -315,8 +313,7 @@ public class SetAll : MonoBehaviour
             ObjectToLoad = Resources.Load("40_item/" + statQuo.Inventory[k].ItemCode.Substring(0, 10) + "/" + statQuo.Inventory[k].ItemCode) as GameObject;
             if (ObjectToLoad != null)
             {
-                GameObject CargoItemLocation;
-                CargoItemLocation = CargoRoom.transform.Find(("Rm050_Carg/ItemsLocations/Item_" + k)).gameObject;
+                GameObject CargoItemLocation = CargoRoom.transform.Find("Rm050_Carg/ItemsLocations/Item_" + k).gameObject;
 
 
 
@@ -325,13 +322,10 @@ public class SetAll : MonoBehaviour
 
                     if (j < 4)
                     {
-                        GameObject NewRenered_Item;
-
-                        NewRenered_Item = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+                        GameObject NewRenered_Item = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 
 
-                        GameObject newObj2;
-                        newObj2 = new GameObject();
+                        GameObject newObj2 = new GameObject();
                         ParentAndZero(newObj2, CargoItemLocation);
                         newObj2.transform.localScale = new Vector3(0.012f, 0.012f, 0.012f);
                         newObj2.transform.localEulerAngles = new Vector3(0f, -90, 0f);
@@ -402,15 +396,11 @@ public class SetAll : MonoBehaviour
 
                                 foreach (Transform child_3 in child_2)
                                 {
-                                    Renderer renderer = child_3.GetComponent<Renderer>();
-
                                     if (child_3.name.Contains("Text"))
                                     {
                                         UnityEngine.UI.Text text = child_3.GetComponent<UnityEngine.UI.Text>();
                                         if (text != null)
                                         {
-                                            string dialogueText = text.text;
-
                                             text.text = "<b>" + statQuo.RoomCurPrice.ToString() + "</b>";
                                         }
 

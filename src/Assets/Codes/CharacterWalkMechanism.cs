@@ -144,16 +144,14 @@ public class CharacterWalkMechanism : MonoBehaviour
 
     GameObject FindRoom(string RoomName)
     {
-        GameObject go = null;
         for (int i = 0; i < characterUnlockedRooms.Length; i++)
         {
             if (RoomName == characterUnlockedRooms[i].name)
             {
-                go = characterUnlockedRooms[i];
-                return go;
+                return characterUnlockedRooms[i];
             }
         }
-        return go;
+        return null;
     }
 
     public static void RemoveAt<T>(ref T[] arr, int index)
@@ -278,10 +276,8 @@ public class CharacterWalkMechanism : MonoBehaviour
         if ((agent.remainingDistance <= agent.stoppingDistance) && (!agent.pathPending))
         {
           
-            GameObject beforeRoom = (walkingTargetRoom);
-            character.RoomName = beforeRoom.name;
-            CharacterInRoom charInRoom;
-            charInRoom = getCharacterInRoom(walkingTargetRoom.transform.GetChild(0).GetComponentsInChildren<Room>()[0].Character_In_Room);
+            character.RoomName = walkingTargetRoom.name;
+            CharacterInRoom charInRoom = getCharacterInRoom(walkingTargetRoom.transform.GetChild(0).GetComponentsInChildren<Room>()[0].Character_In_Room);
             if (charInRoom == null)
             {
                 walkingTargetRoom = FindAndDeleteClosestRoomFromArray();
@@ -321,17 +317,14 @@ public class CharacterWalkMechanism : MonoBehaviour
 
     private CharacterInRoom getCharacterInRoom(CharacterInRoom[] chars)
     {
-        CharacterInRoom charInRoom = null;
-        charInRoom = chars[0];
         for (int i = 0; i < chars.Length; i++)
         {
             if (chars[i].CharacterCode.Equals(CharacterCode))
             {
-                charInRoom = chars[i];
-                return charInRoom;
+                return chars[i];
             }
         }
-        return charInRoom;
+        return chars[0];
     }
 
     IEnumerator AnimationLoop(CharacterInRoom charInRoom)

@@ -62,11 +62,10 @@ public class StatQuo : MonoBehaviour
     public void SaveGame()
     {
         string json_save_game = JsonUtility.ToJson(CreateSaveGameObject());
-        string data_save_game = json_save_game;
 
-        PlayerPrefs.SetString("MySettings", data_save_game);
+        PlayerPrefs.SetString("MySettings", json_save_game);
         PlayerPrefs.Save();
-        Debug.Log("Saving as JSON: " + data_save_game);
+        Debug.Log("Saving as JSON: " + json_save_game);
 
     }
 

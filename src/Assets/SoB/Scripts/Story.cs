@@ -301,7 +301,6 @@ public class Story : MonoBehaviour {
 			}
 
 			//Load the prop image
-			ObjectToLoad = null; 
 			ObjectToLoad = Resources.Load("10_event/" + EventToLoad.Substring(0, 10) + "/" + EventToLoad) as GameObject;
 
 			if(ObjectToLoad != null)
@@ -337,7 +336,6 @@ public class Story : MonoBehaviour {
 					Destroy(child.gameObject);
 				}
 
-				ObjectToLoad = null;
 				ObjectToLoad = Resources.Load("30_fg/" + FaceToLoad.Substring(0, 10) + "/" + FaceToLoad) as GameObject;
 
 				if(ObjectToLoad != null)
@@ -345,8 +343,7 @@ public class Story : MonoBehaviour {
 					
 					//Load the thumb (prop image?)
 
-					GameObject Current_Prop = null;
-					Current_Prop = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+					GameObject Current_Prop = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 
 
 					ParentAndZero(Current_Prop, LoadProp);
@@ -603,7 +600,6 @@ public class Story : MonoBehaviour {
 			Debug.Log(ItemCode);
 		}
 
-		ObjectToLoad = null;
 		ObjectToLoad = Resources.Load("40_item/" + ItemCode.Substring(0, 10) + "/" + ItemCode) as GameObject;
 
 		if (ObjectToLoad != null)

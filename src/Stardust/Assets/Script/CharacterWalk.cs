@@ -160,14 +160,12 @@ public class CharacterWalk : MonoBehaviour
     }
 
     GameObject FindRoom(string RoomName) {
-        GameObject A = null;
         for (int a = 0; a < characterUnlockedRooms.Length; a++) {
             if (RoomName == characterUnlockedRooms[a].name) {
-                A = characterUnlockedRooms[a];
-                return A;
+                return characterUnlockedRooms[a];
             }
         }
-        return A;
+        return null;
     }
 
     public static void RemoveAt<T>(ref T[] arr, int index)
@@ -481,8 +479,7 @@ public class CharacterWalk : MonoBehaviour
         }
 
         if (agent.remainingDistance <= agent.stoppingDistance && !agent.pathPending) {
-            GameObject currentWalkingRoom = walkingTargetRoom;
-            character.RoomName = currentWalkingRoom.name;
+            character.RoomName = walkingTargetRoom.name;
 
             CharacterInRoom charInRoom = getCharacterInRoom(walkingTargetRoom.transform.GetChild(0).GetComponentsInChildren<Room>()[0].Character_In_Room);
             if (charInRoom == null) {
@@ -520,15 +517,12 @@ public class CharacterWalk : MonoBehaviour
 
 
     CharacterInRoom getCharacterInRoom(CharacterInRoom[] chars) {
-        CharacterInRoom charInRoom = null;
-        charInRoom = chars[0];
         for (int a = 0; a < chars.Length; a++) {
             if (chars[a].CharacterCode.Equals(CharacterCode)) {
-                charInRoom = chars[a];
-                return charInRoom;
+                return chars[a];
             }
         }
-        return charInRoom;
+        return chars[0];
     }
 
     IEnumerator AnimationLoop(CharacterInRoom charInRoom) {
