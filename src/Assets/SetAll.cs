@@ -322,7 +322,7 @@ public class SetAll : MonoBehaviour
 
                     if (j < 4)
                     {
-                        GameObject NewRenered_Item = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
+                        GameObject NewRendered_Item = Instantiate(ObjectToLoad, new Vector3(0, 0, 0), Quaternion.identity);
 
 
                         GameObject newObj2 = new GameObject();
@@ -339,7 +339,7 @@ public class SetAll : MonoBehaviour
 
 
 
-                        ParentAndZero(NewRenered_Item, newObj2);
+                        ParentAndZero(NewRendered_Item, newObj2);
                   
                     }
                     else

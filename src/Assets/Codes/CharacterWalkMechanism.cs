@@ -130,7 +130,7 @@ public class CharacterWalkMechanism : MonoBehaviour
         return closestRoom;
     }
 
-    void FindAndDeletingtRoom(GameObject deletingRoom)
+    void FindAndDeleteRoom(GameObject deletingRoom)
     {
         for (int i = 0; i < characterUnlockedRooms.Length; i++)
         {
@@ -331,9 +331,9 @@ public class CharacterWalkMechanism : MonoBehaviour
     {
         agent.isStopped = true;
         CharacterAnimation[] charAnimations = charInRoom.wayPoints[inRoomTargetCount - 1].animationList;
-        int characterAnimationInArrayCount = Random.Range(0, charAnimations.Length);
-        SetStateLogic(charAnimations[characterAnimationInArrayCount].selectedAnimationType);
-        yield return new WaitForSeconds(charAnimations[characterAnimationInArrayCount].timespent);
+        int animIndex = Random.Range(0, charAnimations.Length);
+        SetStateLogic(charAnimations[animIndex].selectedAnimationType);
+        yield return new WaitForSeconds(charAnimations[animIndex].timespent);
         int nextWaypointCounter = (inRoomTargetCount + 1);
         if (nextWaypointCounter <= charInRoom.wayPoints.Length)
         {

@@ -330,35 +330,35 @@ public class LoadTransPanels : MonoBehaviour
 			//UI
 			if (child.name.Contains("Text"))
 			{			
-				Text text2 = child.GetComponent<Text>();
+				Text text = child.GetComponent<Text>();
 				
-				if (text2 != null)
+				if (text != null)
 				{
 					//Mirror flip text panels
 					child.transform.localScale = new Vector3(child.transform.localScale.x * PanelFlip, child.transform.localScale.y, child.transform.localScale.z);
 
 					 
-					if (text2.material.name.Contains("NoStencil") == false) // dont add stencil on UI
+					if (text.material.name.Contains("NoStencil") == false) // dont add stencil on UI
 					{
 						Material material = Resources.Load("UI_Stencil_" + Nmbr) as Material;		//Stencil Text material for the UI
-						if (material != null & text2 != null)
+						if (material != null & text != null)
 						{
-							text2.material = material;
+							text.material = material;
 						}
 					}
 
 					//this code replaces the demo placeholder strings with the data passed from the sheet to the proper UI elements
-					string strTemp = text2.text;
-					text2.text = strTemp.Replace("NameText", Name);
+					string strTemp = text.text;
+					text.text = strTemp.Replace("NameText", Name);
 
-					strTemp = text2.text;
-					text2.text = strTemp.Replace("ItemText", this.Item);
+					strTemp = text.text;
+					text.text = strTemp.Replace("ItemText", this.Item);
 
-					strTemp = text2.text;
-					text2.text = strTemp.Replace("LocationText", this.Location);
+					strTemp = text.text;
+					text.text = strTemp.Replace("LocationText", this.Location);
 
-					strTemp = text2.text;
-					text2.text = strTemp.Replace("TimeText", this.TravelTime + " Minutes");
+					strTemp = text.text;
+					text.text = strTemp.Replace("TimeText", this.TravelTime + " Minutes");
 				}
 			}
 		}

@@ -84,20 +84,20 @@ public class PlaStory : MonoBehaviour, ICharacterStory
         return Targets;
     }
 
-    int _tmpStoryPoint;
+    int PreviousStoryPoint;
     int WayPointCount;
     private void Update()
     {
         int currentStoryPoint = FindObjectOfType<StatQuo>().StoryPoint;
         StoryScript storyScript = storyScripts.Find(x => x.StoryPoint == currentStoryPoint);
 
-        if (_tmpStoryPoint != currentStoryPoint)
+        if (PreviousStoryPoint != currentStoryPoint)
         {
             isDoneStory = false;
             WayPointCount = 0;
         }
 
-        _tmpStoryPoint = currentStoryPoint;
+        PreviousStoryPoint = currentStoryPoint;
 
         if (storyScript != null && !isDoneStory)
         {

@@ -148,7 +148,7 @@ public class CharacterWalk : MonoBehaviour
         return MinObj;
     }
 
-    void FindAndDeletingtRoom(GameObject deletingRoom) 
+    void FindAndDeleteRoom(GameObject deletingRoom) 
     {
         for (int a = 0; a < characterUnlockedRooms.Length; a++) 
         {

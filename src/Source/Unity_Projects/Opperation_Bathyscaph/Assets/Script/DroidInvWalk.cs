@@ -245,24 +245,24 @@ public class DroidInvWalk : MonoBehaviour
     # region "Check_Direction_Sprite"
     private void Check_Direction_Sprite()
     {
-        Vector3 SearchAtInSub;
+        Vector3 LookAtPoint;
         if (GrabItem || !FollowChracter)
         {
             if (!LookAtCharactor)
             {
-                SearchAtInSub = new_destination;
+                LookAtPoint = new_destination;
             }
             else
             {
-                SearchAtInSub = ChaPos;
+                LookAtPoint = ChaPos;
             }
         }
         else
         {
-            SearchAtInSub = ChaPos;
+            LookAtPoint = ChaPos;
         }
 
-        if (SearchAtInSub.z > this.transform.position.z)
+        if (LookAtPoint.z > this.transform.position.z)
         {
             SPRITE.gameObject.transform.localScale = new Vector3(Get_Scale_For_Direction, SPRITE.gameObject.transform.localScale.y, SPRITE.gameObject.transform.localScale.z);
         }
