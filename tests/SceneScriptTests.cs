@@ -87,6 +87,8 @@ public class SceneScriptTests
         GameObject sparkle = GameObject.Find("Sparkle(Clone)");
         Assert.Equal(lamp.GetComponent<Collider>().bounds.center + new Vector3(-0.5f, 0, 0), sparkle.transform.position);
         Assert.Equal(0, effects.ScreenTarget.childCount);
+        Host.Tap(new Vector2(10, 1070)); // the ray hits nothing: the ring, not the item's effect again
+        Assert.Equal(1, effects.ScreenTarget.childCount);
         Host.Run(2.3f);
         Assert.Null(GameObject.Find("Sparkle(Clone)"));
     }
@@ -114,7 +116,7 @@ public class SceneScriptTests
     public void J27_TheAnimationTimelineAndSoundRunOnlyWhileTheObjectIsSeen()
     {
         Renderer renderer = null;
-        Animator animator = null;
+        Animator animator = null, lamp = null;
         PlayableDirector director = null, poster = null;
         AudioSource audio = null;
         World.Room(build: () =>
@@ -136,6 +138,10 @@ public class SceneScriptTests
             playPoster.UseTimeLine = true;
             playPoster.DelayInSecs = 1.5f;
             playPoster.ResetInSecs = 2.5f;
+            GameObject lampObject = Obj("Lamp", null, 2, 1, -12); // an Animator and no timeline
+            lampObject.AddComponent<MeshRenderer>();
+            lamp = lampObject.AddComponent<Animator>();
+            lampObject.AddComponent<PlayAnimWhenVisible>().ResetInSecs = 2.5f;
         });
         Assert.False(renderer.isVisible || animator.enabled || director.enabled || audio.isPlaying);
 
@@ -153,7 +159,7 @@ public class SceneScriptTests
         Assert.False(audio.isPlaying);
         Assert.True(animator.enabled);
         Host.Run(2.7f);
-        Assert.False(animator.enabled || director.enabled || poster.enabled);
+        Assert.False(animator.enabled || director.enabled || poster.enabled || lamp.enabled);
         Assert.True(director.time < 0.1 && poster.time < 0.1);
     }
 

@@ -121,6 +121,10 @@ public class PlayAnimWhenVisible : MonoBehaviour
                     playableDirector.Play();
                     ResetSwitch = true;
                 }
+                else if (animator != null)
+                {
+                    animator.enabled = false;
+                }
                 t2 = 0;
                 t = 0; //reset the visibilty delay timer
             }

@@ -39,6 +39,7 @@ public class TouchEffects : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             FirstTouch = Input.mousePosition;
+            FirstTouchObj = null;
 
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
