@@ -137,5 +137,9 @@ public class PathTests
         follow.LimitZTo = 5;
         Host.Run(30);
         Assert.InRange(follow.RootCamera.transform.position.z, -5.5f, -4.5f);
+
+        World.TapAt(new Vector3(-3, 0, -4)); // the player at x = -DepthFromCharacter
+        Host.Run(30);
+        Assert.InRange(follow.RootCamera.transform.position.x, -0.5f, 0.5f);
     }
 }

@@ -170,7 +170,7 @@ public class FollowCharacterCamera : MonoBehaviour
         {
             CharacterPos.z = Mathf.Clamp(CharacterPos.z, LimitZFrom, LimitZTo);
         }
-        if (PosDistance.x - CameraPos.x > DepthFromCharacter || PosDistance.x - CameraPos.x < DepthFromCharacter)
+        if (PosDistance.x > DepthFromCharacter || PosDistance.x < DepthFromCharacter)
         {
             CameraPos.x = Mathf.Lerp(CameraPos.x, CharacterPos.x + DepthFromCharacter, MoveSpeedTemp);
         }
