@@ -98,6 +98,7 @@ public class PanelTests
         Page(() => loadPanels = Loader(true));
         Host.Run(0.5f);
         Assert.NotNull(content.Find("Ev005_PlaneBlack(Clone)"));
+        Assert.Equal(0, content.Find("Ev005_PlaneBlack(Clone)").localPosition.z); // the plane keeps its depth
         GameObject first = loadPanels.PanelArray[0], second = loadPanels.PanelArray[1];
         Assert.True(first.transform.localPosition.y > -3000);
         Assert.Equal(-9000, second.transform.localPosition.y);

@@ -423,7 +423,7 @@ public class LoadPanels : MonoBehaviour {
 		}
 		float PlaneY = BlackBG.transform.localPosition.y;
 		PlaneY = Mathf.Lerp (PlaneY, BGPosGoal.y, Time.deltaTime * LerpSpeed);
-		BlackBG.transform.localPosition = new Vector3 (BlackBG.transform.localPosition.x, PlaneY , BlackBG.transform.localPosition.x);
+		BlackBG.transform.localPosition = new Vector3 (BlackBG.transform.localPosition.x, PlaneY , BlackBG.transform.localPosition.z);
 
 		
 		//END planeblack
