@@ -16,7 +16,9 @@ public class EventTests
     public void J4_TappingAnNpcRunsItsEventAndTheYesAnswerAppliesItsResultsAfterTheEvent()
     {
         Outline outline = null;
-        World.Room(build: () => outline = GameObject.Find("SE010_RmFr_Mel").AddComponent<Outline>());
+        World.Room(set: s => s.CurMission = new Mission { Name = "Mel", Location = "the yard" },
+            register: () => Host.RegisterPrefab("30_fg/Chr010_Fer/Chr010_Fer_Thinking_01", new GameObject("Chr010_Fer_Thinking_01")),
+            build: () => outline = GameObject.Find("SE010_RmFr_Mel").AddComponent<Outline>());
         GameObject npc = outline.gameObject;
         World.TapAt(npc.transform.position + new Vector3(0, 1, 0));
         Host.Run(10);
@@ -26,6 +28,7 @@ public class EventTests
 
         TapAnywhere();
         Assert.True(Story.Buttons_YesNo.activeSelf);
+        Assert.Equal("Mel at the yard", Story.Buttons_YesNo.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Assert.True(OpeningRoom.Answer("YES"));
         Host.Run(0.5f);
         Assert.Equal(100, World.StatQuo.Batteries);

@@ -350,6 +350,10 @@ public class Story : MonoBehaviour {
 
 
 					//Sort out the stencils
+					Name = statQuo.CurMission.Name;
+					Item = statQuo.CurMission.Item;
+					Location = statQuo.CurMission.Location;
+					TravelTime = statQuo.CurMission.TravelTimeMins;
 					SetStencilAndTextOnDescendants(100, Current_Panel.transform);
 
 				}
