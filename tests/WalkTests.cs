@@ -45,6 +45,15 @@ public class WalkTests
         Assert.Equal(16, AnimNmbr(Player));
         Host.Run(3.5f);
         Assert.Equal(Object.FindObjectOfType<Gesture_system>().fur_destination.z, Player.transform.position.z, 1);
+
+        World.TapAt(new Vector3(0, 0, -1));
+        Host.Run(4);
+        Vector2 down = OpeningRoom.ScreenPoint(new Vector3(-4, 0, -1)); // a run down the x axis after a walk: the running speed
+        Host.Tap(down);
+        Host.Tap(down);
+        Host.Run(0.2f);
+        Assert.Equal(12, AnimNmbr(Player));
+        Assert.Equal(2, Player.GetComponent<UnityEngine.AI.NavMeshAgent>().speed);
     }
 
     [Fact]

@@ -567,9 +567,11 @@ public class CharacterWalk : MonoBehaviour
         }
         if (Set_Behavior.WalkDown == true) {
             AnimNmbr = 12;
+            this.agent.speed = this.SpeedCharacter;
         }
         if (Set_Behavior.WalkUp == true) {
             AnimNmbr = 14;
+            this.agent.speed = this.SpeedCharacter;
         }
         if (Set_Behavior.Running == true) {
             AnimNmbr = 16;
