@@ -16,7 +16,7 @@ while ((line = Console.ReadLine()) != null)
     if (words.Length == 0 || words[0].StartsWith("#")) continue;
     Console.WriteLine("> " + line.Trim());
     if (words[0] == "wait") Host.Run(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
-    else if (float.TryParse(words[0], out float x) && words.Length > 1) Host.Tap(new Vector2(x, float.Parse(words[1])));
+    else if (float.TryParse(words[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float x) && words.Length > 1) Host.Tap(new Vector2(x, float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)));
     else if (!OpeningRoom.Answer(words[0].ToUpperInvariant())) Console.WriteLine("(no such button showing: " + words[0] + ")");
     Host.Run(0.5f);
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -12,10 +13,12 @@ public class ExampleTests
         World.Reset();
         TextReader input = Console.In;
         TextWriter output = Console.Out;
+        CultureInfo culture = CultureInfo.CurrentCulture;
         var printed = new StringWriter();
         try
         {
-            Console.SetIn(new StringReader(File.ReadAllText(Path.Combine(World.Src, "..", "example", "opening.txt"))));
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma: taps are still read with a point
+            Console.SetIn(new StringReader(File.ReadAllText(Path.Combine(World.Src, "..", "example", "opening.txt")).Replace("1608 346", "1608.5 346.5")));
             Console.SetOut(printed);
             typeof(OpeningRoom).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
         }
@@ -24,6 +27,7 @@ public class ExampleTests
             Console.SetIn(input);
             Console.SetOut(output);
             Host.Echo = false;
+            CultureInfo.CurrentCulture = culture;
         }
         Assert.Contains("item selected: SE010_RmFr_Mel", printed.ToString());
         Assert.Contains("Saved state: {\"StoryPoint\":10,", printed.ToString());
