@@ -160,8 +160,11 @@ public class SetAll : MonoBehaviour
                 statQuo.CalculateRoomPrice();
                 ReplaceRoomsCost();
 
-                CharacterObjects.Clear();
-                LoadAndPlaceCharacters();
+                if (Application.IsPlaying(gameObject))
+                {
+                    CharacterObjects.Clear();
+                    LoadAndPlaceCharacters();
+                }
                 statQuo.SetRefresh = false;
                 UpdatingRooms();
             }
